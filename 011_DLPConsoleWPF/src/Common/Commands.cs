@@ -1,0 +1,24 @@
+using System.Windows.Input;
+
+namespace DLPConsoleWPF.Common
+{
+    /// <summary>
+    /// Routed commands shared across views. The name and owner type identify each one, and handlers
+    /// attach through CommandBindings.
+    /// </summary>
+    public class Commands
+    {
+        public static RoutedCommand Navigate = new RoutedCommand("Navigate", typeof(Commands));
+
+        public static RoutedCommand NotifyHostSelected = new RoutedCommand("NotifyHostSelected", typeof(Commands));
+
+        public static RoutedCommand NotifyHostDeselected = new RoutedCommand("NotifyHostDeselected", typeof(Commands));
+        // Define the commands
+        public static RoutedCommand SelectHost = new RoutedCommand("SelectHost", typeof(Commands));
+        public static readonly RoutedCommand RenameGroup = new RoutedCommand("RenameGroup", typeof(Commands));
+
+        public static RoutedCommand CmdUpdateHelpText = new RoutedCommand("CmdUpdateHelpText", typeof(Commands));
+
+        public static RoutedCommand CreateScanForHost = new RoutedCommand("CreateScanForHost", typeof(Commands));
+    }
+}
