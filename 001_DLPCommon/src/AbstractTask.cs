@@ -26,7 +26,15 @@ namespace DLPCommon
             Working = 1,
             Paused = 2,
             Completed = 3,
-            Error = 4
+            Error = 4,
+            Running = Working,
+            Queued = Stopped,
+            Terminated = Stopped,
+            Aborted = Stopped,
+            Failed = Error,
+            Idle = Completed,
+            Waiting = Completed,
+            Succeeded = Completed
         }
 
         #region Data members

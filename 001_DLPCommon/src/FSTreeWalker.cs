@@ -14,7 +14,8 @@ namespace DLPCommon
         public enum Reasons
         {
             UserCancelled,
-            PathNotAccessible
+            PathNotAccessible,
+            ManualAbort = UserCancelled
         };
         public FSTreeWalkerAbortedException(string message) : base(message) 
         {

@@ -27,7 +27,9 @@ namespace DLPCommon
             Keyword,
             Summary,
             Exception,
-            Root
+            Root,
+            Regex = Regexp,
+            Composite = Summary
         }
 
         public Types Type { get; set; }
