@@ -5,6 +5,7 @@ namespace MiteVex.Common.Util
 	using System.Threading;
 
 	using log4net;
+	using LogSupport = MiteVex.LogSupport.LogSupport;
 
 	//==========================================================================
 	public abstract class GenericQueueBase <T>

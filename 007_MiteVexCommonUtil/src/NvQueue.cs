@@ -28,7 +28,7 @@ namespace MiteVex.Common.Util
 			{
 			queueLock = new object();
 			directoryQueue = inDirectory;
-			queueStateFullFileName = inDirectory + @"\" + kQueueStateFileName;
+			queueStateFullFileName = Path.Combine (inDirectory, kQueueStateFileName);
 			nvQueueState = new NvQueueState (inDirectory, inMaxDiskUsage);
 
 			LoadState();
@@ -111,11 +111,11 @@ namespace MiteVex.Common.Util
 						{
 							if (nvQueueState.PutFileName.IndexOf (nvQueueState.kQueueAFileName) != -1)
 							{
-								nvQueueState.PutFileName = directoryQueue + @"\" + nvQueueState.kQueueBFileName;
+								nvQueueState.PutFileName = Path.Combine (directoryQueue, nvQueueState.kQueueBFileName);
 							}
 							else
 							{
-								nvQueueState.PutFileName = directoryQueue + @"\" + nvQueueState.kQueueAFileName;
+								nvQueueState.PutFileName = Path.Combine (directoryQueue, nvQueueState.kQueueAFileName);
 							}
 						File.Delete (nvQueueState.PutFileName);
 						WriteObjectToFile (obj, nvQueueState.PutFileName);
@@ -203,8 +203,8 @@ namespace MiteVex.Common.Util
 				{
 				MaxDiskUsage = inMaxDiskUsage;
 				GetIndex = 0;
-				PutFileName = directory + @"\" + kQueueAFileName;
-				GetFileName = directory + @"\" + kQueueAFileName;
+				PutFileName = Path.Combine (directory, kQueueAFileName);
+				GetFileName = Path.Combine (directory, kQueueAFileName);
 				}
 
 				public long MaxDiskUsage

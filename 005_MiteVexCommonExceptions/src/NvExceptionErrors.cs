@@ -1,0 +1,9 @@
+namespace MiteVex.Common.Exceptions {
+
+   /// <summary>
+   /// Error names used by the message parser; each stands for a code in NvExceptionCodes.
+   /// </summary>
+   public enum NvExceptionErrors {
+      GeneralError = NvExceptionCodes.kPelsaVelParseError
+   }
+}
