@@ -111,6 +111,14 @@ namespace MiteVex.Common.Messages {
 		/// </summary>
 		public WorkstationHeartbeatInfo(WorkstationHeartbeatInfo origin)
 			: base(origin) {
+			this._macAddress = origin._macAddress;
+			this._ipAddress = origin._ipAddress;
+			this._userName = origin._userName;
+			this._machineName = origin._machineName;
+			this._domainName = origin._domainName;
+			this._listenerIdAddress = origin._listenerIdAddress;
+			this._listenerAgentName = origin._listenerAgentName;
+			this._heartbeatTime = origin._heartbeatTime;
 		}
 
 		/// <summary>

@@ -254,7 +254,7 @@ namespace MiteVex.GarlaTro.Messages
 		public override int GetTypeIndex()
 		{
 			// Receivers tell filter kinds apart by this index.
-			return (int)NvConstant.FilterType.EDirectoryAttribute;
+			return RegistrationFilterTags.kEDirAttributeIndex;
 		}
 
 		#region Serialization Support

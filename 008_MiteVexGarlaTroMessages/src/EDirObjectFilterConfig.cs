@@ -200,7 +200,7 @@ namespace MiteVex.GarlaTro.Messages
 		{
 			// The index must be unique among the filter classes because it tells the filter types
 			// apart.
-			return (int)CommunicationFilterClassType.EDirObjectFilter;
+			return RegistrationFilterTags.kEDirObjectIndex;
 		}
 
 		#endregion		// RegistrationFilterBase Implementation

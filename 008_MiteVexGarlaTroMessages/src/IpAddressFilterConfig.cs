@@ -217,7 +217,7 @@ namespace MiteVex.GarlaTro.Messages
 		/// </summary>
 		public override int GetTypeIndex()
 		{
-			return	7;
+			return	RegistrationFilterTags.kIpAddressIndex;
 		}
 
 		#region ISerializable Members

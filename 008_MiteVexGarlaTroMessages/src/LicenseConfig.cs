@@ -5,7 +5,7 @@ using log4net;
 using MiteVex.Common.Util;
 using MiteVex.Common.Messages;
 using MiteVex.Common.Messages.Enumerations;
-using MiteVex.Common.Messages.Interfaces;
+using MiteVex.GarlaTro.Messages.Interfaces;
 
 namespace MiteVex.GarlaTro.Messages {
     /// <summary>

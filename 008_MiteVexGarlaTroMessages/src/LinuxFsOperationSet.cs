@@ -630,82 +630,82 @@ namespace MiteVex.GarlaTro.Messages {
       uint returnVal = 0;
 
       if (this.openOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Open;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kOpenOperation;
       }
 
       if (this.createOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Create;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kCreateOperation;
       }
 
       if (this.readOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Read;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kReadOperation;
       }
 
       if (this.writeOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Write;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kWriteOperation;
       }
 
       if (this.closeOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Close;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kCloseOperation;
       }
 
       if (this.deleteOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Delete;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kDeleteOperation;
       }
 
       if (this.renameOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Rename;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kRenameOperation;
       }
 
       if (this.allAttributeOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllAttribute;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllAttributeOperation;
       }
 
       if (this.allDaclOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllDACL;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllDaclOperation;
       }
 
       if (this.changeOwnerOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.ChangeOwn;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kChangeOwnerOperation;
       }
 
       if (this.allSaclOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllSACL;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllSaclOperation;
       }
 
       // Sets the same seven access bits as the single flags, whether or not those are set.
       if (this.allAccessOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Open;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Create;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Read;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Write;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Close;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Delete;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Rename;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kOpenOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kCreateOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kReadOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kWriteOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kCloseOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kDeleteOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kRenameOperation;
       }
 
       // Sets the four property bits, matching the four single property flags.
       if (this.allPropertyOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllAttribute;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllDACL;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.ChangeOwn;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllSACL;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllAttributeOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllDaclOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kChangeOwnerOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllSaclOperation;
       }
 
       // Sets all eleven bits; no bit stands for All itself, so the mask cannot tell this apart
       // from every single flag being set.
       if (this.allOperation) {
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Open;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Create;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Read;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Write;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Close;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Delete;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.Rename;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllAttribute;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllDACL;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.ChangeOwn;
-        returnVal |= (uint)Enumerations.LinuxFSOperationTypes.AllSACL;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kOpenOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kCreateOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kReadOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kWriteOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kCloseOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kDeleteOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kRenameOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllAttributeOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllDaclOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kChangeOwnerOperation;
+        returnVal |= (uint)Enumerations.WfsDriverOperations.kAllSaclOperation;
       }
 
       return returnVal;

@@ -158,7 +158,7 @@ namespace MiteVex.GarlaTro.Messages
 
         public override int GetTypeIndex()
         {
-            return (int)RegistrationTypes.kLinuxPerpetratorFilter;
+            return RegistrationFilterTags.kLinuxPerpetratorIndex;
         }
 
 		#endregion Helper methods

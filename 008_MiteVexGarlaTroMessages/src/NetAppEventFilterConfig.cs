@@ -105,7 +105,7 @@ namespace MiteVex.GarlaTro.Messages
 		/// <returns>int - attribute type </returns>
 		public override int GetTypeIndex ()
 		{
-			return (int)FilterConfigType.NetAppEventFilterConfigType;
+			return RegistrationFilterTags.kNetAppEventIndex;
 		}
 		#endregion
 

@@ -167,9 +167,8 @@ namespace MiteVex.GarlaTro.Messages
 					tmp["password"] = server.Password;
 					tmp["targetAgentName"] = server.TargetAgentName;
 					tmp["interval"] = server.Interval;
-					// keyId is sent with the target agent name, but populateList ignores it and
-					// always sets KeyId to 1.
-					tmp["keyId"] = server.TargetAgentName;
+					// populateList ignores keyId and always sets KeyId to 1.
+					tmp["keyId"] = server.KeyId;
 					dict.Add(server.IdGuid.ToString("B"), tmp );
 				}
 			}
@@ -228,7 +227,7 @@ namespace MiteVex.GarlaTro.Messages
 		/// <returns>int - attribute type </returns>
 		public override int GetTypeIndex()
 		{
-			return (int)FilterConfigType.NetAppFilerFilterConfigType;
+			return RegistrationFilterTags.kNetAppFilerIndex;
 		}
 		#endregion
 

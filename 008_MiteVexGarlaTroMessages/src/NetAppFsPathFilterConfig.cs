@@ -90,7 +90,7 @@ namespace MiteVex.GarlaTro.Messages
         /// <returns>int - attribute type </returns>
         public override int GetTypeIndex()
         {
-            return (int)FilterConfigType.NetAppFsPathFilterConfigType;
+            return RegistrationFilterTags.kNetAppFsPathIndex;
         }
         #endregion
 

@@ -192,7 +192,7 @@ namespace MiteVex.GarlaTro.Messages
         public override int GetTypeIndex()
         {
             // Receivers tell filter kinds apart by this index.
-            return (int)NvConstant.FilterType.NetAppPerpetrator;
+            return RegistrationFilterTags.kNetAppPerpetratorIndex;
         }
 
         #region Serialization Support

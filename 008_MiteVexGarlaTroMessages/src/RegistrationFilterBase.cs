@@ -11,6 +11,31 @@ namespace MiteVex.GarlaTro.Messages {
 	public abstract class RegistrationFilterBase : PersistentBase, ISerializable {
         
         #region public
+        /// <summary>
+        /// Type indexes of the filters: each is its filter's RegistrationFilterTags index.
+        /// </summary>
+        public const int kTypeWindowsDomain      = RegistrationFilterTags.kWindowsDomainIndex;
+        public const int kTypeEDirectoryDomain   = RegistrationFilterTags.kEDirDomainIndex;
+        public const int kTypeWindowsAdContext   = RegistrationFilterTags.kWindowsAdContextIndex;
+        public const int kTypeEDirContext        = RegistrationFilterTags.kEDirContextIndex;
+        public const int kTypeWindowsAdClass     = RegistrationFilterTags.kWindowsAdClassIndex;
+        public const int kTypeEDirClass          = RegistrationFilterTags.kEDirClassIndex;
+        public const int kTypeWindowsAdAttribute = RegistrationFilterTags.kWindowsAdAttributeIndex;
+        public const int kTypeEDirAttribute      = RegistrationFilterTags.kEDirAttributeIndex;
+        public const int kTypeWindowsAdObject    = RegistrationFilterTags.kWindowsAdObjectIndex;
+        public const int kTypeEDirObject         = RegistrationFilterTags.kEDirObjectIndex;
+        public const int kTypeWindowsPerpetrator = RegistrationFilterTags.kWindowsAdPerpetratorIndex;
+        public const int kTypeEDirPerpetrator    = RegistrationFilterTags.kEDirPerpetratorIndex;
+        public const int kTypeWindowsPath        = RegistrationFilterTags.kWindowsFsPathIndex;
+        public const int kTypeNssPath            = RegistrationFilterTags.kNssFsPathIndex;
+        public const int kTypeExchange           = RegistrationFilterTags.kExchangeMailboxIndex;
+        public const int kTypeNetAppFiler        = RegistrationFilterTags.kNetAppFilerIndex;
+        public const int kTypeNetAppEvent        = RegistrationFilterTags.kNetAppEventIndex;
+        public const int kTypeNetAppPath         = RegistrationFilterTags.kNetAppFsPathIndex;
+        public const int kTypeNetAppPerpetrator  = RegistrationFilterTags.kNetAppPerpetratorIndex;
+        public const int kTypeSuccess            = RegistrationFilterTags.kSuccessIndex;
+        public const int kTypeWorkstation        = RegistrationFilterTags.kWorkstationIndex;
+
 		public RegistrationFilterBase() {}
 
         /// <summary>

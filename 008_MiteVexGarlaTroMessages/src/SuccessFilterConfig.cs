@@ -134,7 +134,7 @@ namespace MiteVex.GarlaTro.Messages
 		/// </summary>
 		public override int GetTypeIndex()
 		{
-			return (int) RegistrationFilterFactory.RegistrationFilterSchemaStrategy.eSuccessFilterConfig;
+			return RegistrationFilterTags.kSuccessIndex;
 		}
 
 		#endregion

@@ -276,7 +276,7 @@ namespace MiteVex.GarlaTro.Messages
 		/// <exclude />
 		public override int GetTypeIndex()
 		{
-            return (int)CommunicationFilterClassType.AttributeFilter;
+            return RegistrationFilterTags.kWindowsAdAttributeIndex;
 		}
 
 		#endregion		// RegistrationFilterBase Implementation

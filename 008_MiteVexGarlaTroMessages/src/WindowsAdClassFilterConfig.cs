@@ -253,7 +253,7 @@ namespace MiteVex.GarlaTro.Messages
         {
             // The type index tells a reader which filter class to rebuild from a dictionary, so it
             // must stay unique among filter configs.
-            return (int)FilterConfigType.WindowsAdClassFilterConfigType;
+            return RegistrationFilterTags.kWindowsAdClassIndex;
         }
         #endregion
 

@@ -218,7 +218,7 @@ namespace MiteVex.GarlaTro.Messages
 		public override int GetTypeIndex()
 		{
 			// this is not achievable with reflection.
-			return (int)RegistrationTypes.kActiveDirContext;
+			return RegistrationFilterTags.kWindowsAdContextIndex;
 		}
 
 		#endregion helper methods

@@ -205,7 +205,7 @@ namespace MiteVex.GarlaTro.Messages
 		{
             // This index tells the filter types apart. Each filter class must return its own
             // value.
-            return (int)CommunicationFilterClassType.WindowsDomainUserFilter;
+            return RegistrationFilterTags.kWindowsDomainIndex;
 		}
 
 		#endregion		// RegistrationFilterBase Implementation

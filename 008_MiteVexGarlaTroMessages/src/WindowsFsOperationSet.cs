@@ -748,95 +748,95 @@ namespace MiteVex.GarlaTro.Messages
 
 			if(openOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_OPEN_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kOpenOperation;
 			}
 
 			if(createOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CREATE_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kCreateOperation;
 			}
 
 			if(readOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_READ_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kReadOperation;
 			}
 
 			if(writeOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_WRITE_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kWriteOperation;
 			}
 			
 			if(closeOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CLOSE_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kCloseOperation;
 			}
 
 			if(deleteOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_DELETE_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kDeleteOperation;
 			}
 
 			if(renameOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_RENAME_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kRenameOperation;
 			}
 
 			if(allAttributeOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_ATTRIBUTE_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllAttributeOperation;
 			}
 
 			if(allDaclOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_DACL_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllDaclOperation;
 			}
 
 			if(changeOwnerOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_OWNER_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kChangeOwnerOperation;
 			}
 			
 			if(allSaclOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_SACL_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllSaclOperation;
 			}
 
 			// AllAccessOperation covers the seven access bits: open, create, read, write, close,
 			// delete and rename.
 			if(allAccessOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_OPEN_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CREATE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_READ_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_WRITE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CLOSE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_DELETE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_RENAME_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kOpenOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kCreateOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kReadOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kWriteOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kCloseOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kDeleteOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kRenameOperation;
 			}
 
 			// AllPropertyOperation covers the four change bits: attribute, DACL, owner and SACL.
 			if(allPropertyOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_ATTRIBUTE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_DACL_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_OWNER_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_SACL_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllAttributeOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllDaclOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kChangeOwnerOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllSaclOperation;
 			}
 
 			// AllOperation is the union of both groups, all eleven bits.
 			if(allOperation)
 			{
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_OPEN_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CREATE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_READ_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_WRITE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CLOSE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_DELETE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_RENAME_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_ATTRIBUTE_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_DACL_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_OWNER_FILE;
-				retVal |= (uint)FsObjectJests.JEST_SYSTEM_CHANGE_SACL_FILE;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kOpenOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kCreateOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kReadOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kWriteOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kCloseOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kDeleteOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kRenameOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllAttributeOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllDaclOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kChangeOwnerOperation;
+				retVal |= (uint)Enumerations.WfsDriverOperations.kAllSaclOperation;
 			}
 			return retVal;
 		}

@@ -12,6 +12,8 @@ namespace MiteVex.Common.Messages.Enumerations {
     // deleted status - an existing object should be removed from DB in next SelectAdd
     kDeleted,
     // initial status - an object that has never been saved or loaded
-    kDefault
+    kDefault,
+    // a new object waiting for its first add; the same status as kNew
+    awaitingAdd = kNew
   } // enum PersistenceStatus
 } // namespace MiteVex.Common.Messages.Enumerations

@@ -23,7 +23,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		{
 			// This tags the instance with its collection kind. members stays null until Members or
 			// SetConfig fills it.
-			CollectionType = NvConstant.CollectionType.EDirectoryClass;
+			CollectionType = RegistrationFilterTags.kEDirClassIndex;
 		}
 
 		/// <summary>

@@ -28,7 +28,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 
 		public EDirContextCollection()
 		{
-			CollectionType = (int) CollectionTypes.eEDirContext;
+			CollectionType = RegistrationFilterTags.kEDirContextIndex;
 		}
 
 

@@ -27,7 +27,7 @@ namespace MiteVex.GarlaTro.Messages.Collections  {
     public EDirDomainCollection() {
       // The collection type is set here only; the copy and deserialization constructors rely on
       // the base to carry it.
-      CollectionType = GlobalCollectionTypes.EDirDomain;
+      CollectionType = RegistrationFilterTags.kEDirDomainIndex;
     }
     #endregion ctor()
 

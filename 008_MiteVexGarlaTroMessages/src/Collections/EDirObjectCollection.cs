@@ -28,7 +28,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 
 		public EDirObjectCollection()
 		{
-			CollectionType = (int) CollectionTypes.eEDirObject;
+			CollectionType = RegistrationFilterTags.kEDirObjectIndex;
 		}
 
 

@@ -20,7 +20,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		{
 			// The collection type tags the wire form so the right collection class can be chosen
 			// when rebuilding.
-			this.CollectionType = (int)Enumerations.CollectionType.EDirPerpetratorCollection;
+			this.CollectionType = RegistrationFilterTags.kEDirPerpetratorIndex;
 			this.members = new List<Perpetrator>();
 		}
 

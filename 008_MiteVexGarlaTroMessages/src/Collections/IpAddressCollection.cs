@@ -23,7 +23,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		{
 			// The base constructor runs first. This tags the instance so the collection kind
 			// travels with it. members stays null until Members or SetConfig fills it.
-			CollectionType = NvConstant.CollectionType.IpAddress;
+			CollectionType = RegistrationFilterTags.kIpAddressIndex;
 		}
 
 		/// <summary>

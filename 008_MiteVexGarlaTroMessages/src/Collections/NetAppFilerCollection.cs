@@ -20,7 +20,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		/// </summary>
 		public NetAppFilerCollection()
 		{
-			this.CollectionType = CollectionTypes.NetAppFiler;
+			this.CollectionType = RegistrationFilterTags.kNetAppFilerIndex;
 			this.members = new List<RemoteServer>();
 		}
 

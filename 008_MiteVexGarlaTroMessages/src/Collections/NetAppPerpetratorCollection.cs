@@ -24,7 +24,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
         {
             // The type tag is set only in the default constructor. The copy and deserialization
             // paths rely on the base class to carry it.
-            CollectionType = (int)Common.Messages.Enumerations.ConfigClassType.NetAppPerpetratorCollection;
+            CollectionType = RegistrationFilterTags.kNetAppPerpetratorIndex;
             members = new List<Perpetrator>();
         }
 

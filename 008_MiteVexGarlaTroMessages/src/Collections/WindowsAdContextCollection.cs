@@ -22,7 +22,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		{
 			// Unlike the string collections, this one creates its list up front, so a new instance
 			// starts with an empty list rather than null.
-			CollectionType = NvConstant.CollectionType.WindowsAdContext;
+			CollectionType = RegistrationFilterTags.kWindowsAdContextIndex;
             members = new List<FilterContext>();
 		}
 

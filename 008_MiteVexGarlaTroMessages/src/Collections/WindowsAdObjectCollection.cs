@@ -31,7 +31,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		public WindowsAdObjectCollection() : base()
         {
 			// Tags the contents so a BaseCollection can be told apart by its content type.
-			this.CollectionType = CollectionContentTypes.kWindowsAdObject;
+			this.CollectionType = RegistrationFilterTags.kWindowsAdObjectIndex;
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace MiteVex.GarlaTro.Messages.Collections  {
     public WindowsDomainCollection() {
       // The collection type is set here only; the deserialization and copy constructors rely on
       // the base to carry it.
-      CollectionType = GlobalCollectionTypes.WindowsDomain;
+      CollectionType = RegistrationFilterTags.kWindowsDomainIndex;
     }
     #endregion ctor()
 

@@ -24,7 +24,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
         {
             // This tags the instance with its collection kind. members stays null until Members is
             // read.
-            this.CollectionType = NvConstant.CollectionType.WindowsFsPath;
+            this.CollectionType = RegistrationFilterTags.kWindowsFsPathIndex;
         }
 
         /// <summary>

@@ -2642,12 +2642,12 @@ namespace MiteVex.GarlaTro.Messages.Constants
         public static string kSubjectLogonId {
             get
             {
-                if (!messageTags.ContainsKey("kSubjectLoginID"))
+                if (!messageTags.ContainsKey("kSubjectLogonId"))
                 {
-                    return "kSubjectLoginID";
+                    return "kSubjectLogonId";
                 }
 
-                return messageTags["kSubjectLoginID"];
+                return messageTags["kSubjectLogonId"];
             }
         }
 
@@ -2867,12 +2867,12 @@ namespace MiteVex.GarlaTro.Messages.Constants
         public static string kTicketEncryptionType {
             get
             {
-                if (!messageTags.ContainsKey("kEncryptionType"))
+                if (!messageTags.ContainsKey("kTicketEncryptionType"))
                 {
-                    return "kEncryptionType";
+                    return "kTicketEncryptionType";
                 }
 
-                return messageTags["kEncryptionType"];
+                return messageTags["kTicketEncryptionType"];
             }
         }
 

@@ -1,6 +1,6 @@
 using MiteVex.Common.Messages;
 using MiteVex.Common.Messages.Enumerations;
-using MiteVex.Common.Messages.Interfaces;
+using MiteVex.GarlaTro.Messages.Interfaces;
 using MiteVex.Common.Resources;
 using MiteVex.Common.Util;
 using System;

@@ -154,7 +154,7 @@ namespace MiteVex.GarlaTro.Messages.Source
 		#region Required
 		public override int GetTypeIndex ()
 		{
-			return (int)FilterConfigType.NetAppPerpetratorWinFilterConfigType;
+			return RegistrationFilterTags.kNetAppPerpetratorIndex;
 		}
 		#endregion
 		#region serialization
