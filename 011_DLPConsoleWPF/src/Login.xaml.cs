@@ -6,7 +6,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Timers;
 using Microsoft.Win32;
-using CatapultEntityFramework;
+using DLPConsoleWPF.Core;
 using DLPConsoleWPF.Common;
 using DLPConsoleWPF.Core.Scanning;
 using DLPConsoleWPF.Dialogs;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
-using DLPConsoleWPF.Common.Credentials;
 
 namespace DLPConsoleWPF.Core
 {

@@ -7,17 +7,10 @@ using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Windows;
 using DLP;
-using DLP.Network.DirectoryService;
 using DLP.Network.ShareEnumerator;
-using DLP.Network.Connection;
 using DLPConsoleWPF.Core.Network;
-using DLPConsoleWPF.Core.ProfileScan;
-using DLPConsoleWPF.Core.Scan;
 using DLPConsoleWPF.Dialogs;
-using DLPConsoleWPF.Model.ScanFile;
 using DLPCommon;
-using Credential = DLPConsoleWPF.Core.Scan.Credential;
-using DLP.Network.Shared.Resolver;
 
 namespace DLPConsoleWPF.Core
 {

@@ -109,7 +109,7 @@ namespace DLPConsoleWPF.Core
                                 _totalTasksCurrentlyExecuting += 1;
                                 var tasks = tasksPerHost.Dequeue();
                                 logger.Info("FSTraversersExecutor => executing FSTraverser {0}", tasks.Name);
-                                tasks.Start(movePauseTime: true);
+                                tasks.Start(waitForStarted: true);
                             }
                             // A host with an empty queue is dropped from the round; Enqueue or a
                             // completion adds it back.

@@ -11,7 +11,6 @@ using DLPNetworkModel = DLPConsoleWPF.Core.DLPNetworkModel;
 using DLPDbContext = DLPConsoleWPF.Core.DLPDbContext;
 using RiskSeverity = DLPConsoleWPF.Core.RiskSeverity;
 using SecurityRiskCalculation = DLPConsoleWPF.Core.EffectiveRights.SecurityRiskCalculation;
-using DLPNetworkSettings = DLPConsoleWPF.Core.DLPNetworkSettings;
 using NetworkScanner = DLPConsoleWPF.Core.Network.NetworkScanner;
 using DLPConsoleWPF.Dialogs;
 using System.Windows;
@@ -19,7 +18,6 @@ using System.Windows.Media;
 using DLPConsoleWPF.Properties;
 using DLPCrypter = DLPConsoleWPF.Core.DLPCrypter;
 using MessageDialog = DLPConsoleWPF.Dialogs.MessageDialog;
-using ExecutionState = DLPConsoleWPF.Core.ExecutionState;
 using Spinner = DLPConsoleWPF.Dialogs.Spinner;
 
 namespace DLPConsoleWPF.Core

@@ -72,6 +72,17 @@ namespace DLPConsoleWPF.Core
             Exception
         }
 
+        /// <summary>
+        /// The Types numbers as stored in Type, under the names the pattern lists use.
+        /// </summary>
+        public static class PatternType
+        {
+            public const long Regex = (long)Types.Regexp;
+            public const long Keywords = (long)Types.Keyword;
+            public const long Summary = (long)Types.Summary;
+            public const long Exception = (long)Types.Exception;
+        }
+
         public static string[] Validators = new[]{ DLPCommon.PatternDefinition.LuhnValidator };
 
         /// <summary>

@@ -180,8 +180,7 @@ namespace DLPConsoleWPF.Core.Scanning
 
 		/// <summary>
 		/// Proxies are cached per resolved address and port, and host names per resolved address,
-		/// all under _lock. The cache keeps a ScannerRpcImpl wrapper, but this call returns the raw
-		/// proxy, so a cache hit returns the wrapper while a first call does not.
+		/// all under _lock. The cache keeps a ScannerRpcImpl wrapper, which every call returns.
 		/// </summary>
 		public static IScannerRpc Rpc(string host, int port)
 		{
@@ -257,6 +256,7 @@ namespace DLPConsoleWPF.Core.Scanning
 
 					ScannerRpcImpl rpc = new ScannerRpcImpl(scanner, rpcURL);
 					_scannersByServer[key] = rpc;
+					scanner = rpc;
 				}
 			}
 			return scanner;

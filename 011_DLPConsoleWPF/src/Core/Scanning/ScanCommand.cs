@@ -126,7 +126,7 @@ public void Dispose()
                 // per-scan values for the two limits.
                 scanopt.PerScanExtraScanOptions.MaxHitsPerFileForPattern = Settings.Default.MaxHitsPerFileForPattern;
                 scanopt.PerScanExtraScanOptions.MaxCutOffFilesForPattern = Settings.Default.MaxCutOffFilesForPattern;
-                StartScanningResponse resp = DLPScanner.Rpc(scannerHost, port).StartScanning(ScanId, Target.UncPath, PatternDefinitions, scanopt, Target.Share.Host.GetUser(), Target.Share.Host.GetPassword());
+                StartScanningResponse resp = DLPScanner.Rpc(scannerHost, port).StartScanning(ScanId, Target.UncPath, PatternDefinitions.ConvertAll(p => p.ToScannerPatternDefinition()), scanopt, Target.Share.Host.GetUser(), Target.Share.Host.GetPassword());
                 // The controller is told of the returned id even when it is -1, before the
                 // callback and before the id is checked.
                 _controller.NotifyScanTaskAssigned(scannerHost, Target.Share.Host.Name, resp.ScanTaskId, processId);
@@ -154,7 +154,7 @@ public void Dispose()
                 Target.SetDeploymentStatus("Couldn't upload scanner");
                 // A failed copy is reported as a connection error; every other upload failure as a
                 // failure to start the remote executable.
-                if (ex.Type == ScannerUploadExceptionType.CantCopyScanner)
+                if (ex.Type == ScannerUploadException.Types.AccessDenied)
                 {
                     if (OnStartScanExecuted != null)
                         OnStartScanExecuted(Target, new StartScanningResponse(Errors.DlpErrorCantConnectToMachine, Target.Share.Host.Name));

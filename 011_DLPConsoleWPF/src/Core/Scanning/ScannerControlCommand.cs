@@ -12,8 +12,6 @@ using System.Management;
 using System.DirectoryServices;
 
 
-using DLPConsoleWPF.Core.Utility;
-using DLPConsoleWPF.Core.Win32.Security;
 
 
 namespace DLPConsoleWPF.Core.Scanning
