@@ -1,8 +1,6 @@
 using CommandLine;
 using DLPConsoleWPF.Common;
 using DLPConsoleWPF.Core;
-using DLPConsoleWPF.Core.Management;
-using DLPConsoleWPF.Core.Reports;
 using DLPConsoleWPF.Core.Scanning;
 using DLPConsoleWPF.Dialogs;
 using DLPConsoleWPF.HostPanel;
@@ -26,9 +24,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
-using DLPConsoleWPF.Core.Common;
-using DLPConsoleWPF.HostPanel.Messages;
-using DLPConsoleWPF.ScansPanel.Messages;
 
 namespace DLPConsoleWPF {
     /// <summary>
@@ -374,10 +369,10 @@ namespace DLPConsoleWPF {
                     shares = DLPDbContext.Instance.Shares.ToList();
                 }
 
-                if( shares.Any( x => x.ProfilingState != Share.States.NotProfiled && hostsIds.Contains( x.HostId ) ) ) {
+                if( shares.Any( x => x.ProfilingState != Share.ProfilingStates.Idle && hostsIds.Contains( x.HostId ) ) ) {
                     NotifyHostProfiling(
                         new HashSet<string>(
-                            shares.Where( x => x.ProfilingState != Share.States.NotProfiled && hostsIds.Contains( x.HostId ) )
+                            shares.Where( x => x.ProfilingState != Share.ProfilingStates.Idle && hostsIds.Contains( x.HostId ) )
                                   .Select( x => x.Host.Name ) ) );
                     return true;
                 }

@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DLPConsoleWPF.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
-using DLPConsoleWPF.Charts;
 using System.ComponentModel;
 
 namespace DLPConsoleWPF.Controls

@@ -1,5 +1,3 @@
-using SBLMUI.Core.Windows;
-using SBLMUI.Core.Windows.DialogBase;
 
 namespace DLPConsoleWPF.Controls
 {

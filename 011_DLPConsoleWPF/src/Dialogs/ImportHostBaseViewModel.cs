@@ -7,7 +7,6 @@ using DLPConsoleWPF.Core.Network;
 using DLP.Network.ShareEnumerator;
 using DLPConsoleWPF.Core.EffectiveRights;
 using DLPConsoleWPF.Common;
-using DLPConsoleWPF.Common.Commands;
 using System.Collections.ObjectModel;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -258,7 +258,7 @@ namespace DLPConsoleWPF.HostPanel
                 {
                     // Only shares with state None are started, so shares already profiling are not
                     // restarted. This matches what CanProfileShares counts.
-                    if (share.ProfilingState == ShareProfilingInfo.ProfilingStates.None)
+                    if (share.ProfilingState == Share.ProfilingStates.Idle)
                     {
                         SharesProfiler.Instance.StartProfiling(share);
                     }
@@ -273,7 +273,7 @@ namespace DLPConsoleWPF.HostPanel
             {
                 foreach (Share share in host.Shares)
                 {
-                    if (share.ProfilingState == ShareProfilingInfo.ProfilingStates.None)
+                    if (share.ProfilingState == Share.ProfilingStates.Idle)
                     {
                         iterationCount++;
                     }
@@ -328,7 +328,7 @@ namespace DLPConsoleWPF.HostPanel
 
                 foreach (Share share in host.Shares)
                 {
-                    if (share.ProfilingState != ShareProfilingInfo.ProfilingStates.None)
+                    if (share.ProfilingState != Share.ProfilingStates.Idle)
                     {
                         iterationCount++;
                     }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Collections.Generic;
 using DLPConsoleWPF.Core;
-using DLPConsoleWPF.Data_Access_Layer;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows.Controls.Primitives;

@@ -14,7 +14,6 @@ namespace DLPConsoleWPF.Screens
     using DLPConsoleWPF.Dialogs;
     using System.Windows.Threading;
     using DLPConsoleWPF.Core;
-    using DLPConsoleWPF.Core.Permissions;
     using Share = DLPConsoleWPF.Core.Share;
 
     /// <summary>

@@ -8,7 +8,6 @@ using System.Windows.Markup;
 using Microsoft.Win32;
 using System.Windows.Input;
 using DLPConsoleWPF.Core;
-using DLPConsoleWPF.Models.Plugins;
 using DLPConsoleWPF.Dialogs;
 using DLPConsoleWPF.Controls;
 using System.Reflection.Emit;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Data;
 using System.Globalization;
 using System.Windows.Markup;
-using DLPDetails.Objects;
 
 namespace DLPConsoleWPF.Dialogs.AddTargetDialog
 {

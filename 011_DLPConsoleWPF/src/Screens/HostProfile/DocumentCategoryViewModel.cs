@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using DLPConsoleWPF.Core;
-using DLPConsoleWPF.Core.ShareProfile;
 
 namespace DLPConsoleWPF.Screens.HostProfile
     {
