@@ -13,10 +13,10 @@ namespace DLPScanner.Patterns
         {
             DefinitionId = id;
 
-            RegexOption options = RegexOption.NONE;
+            RegexOption options = RegexOption.None;
 
             if (def.IgnoreCase)
-                options |= RegexOption.CASELESS;
+                options |= RegexOption.CaseLess;
 
             _positiveRegex = new PCRECS.Regex(def.RegExpression, options);
 

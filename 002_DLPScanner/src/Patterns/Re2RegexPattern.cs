@@ -16,7 +16,7 @@ namespace DLPScanner.Patterns
 
             var options = RegexOption.UTF8 | RegexOption.DOT_NL | RegexOption.LATIN1 | RegexOption.PERL_CLASSES;
             if (def.IgnoreCase)
-                options &= ~(RegexOption.CASELESS);
+                options |= RegexOption.CASELESS;
             _positiveRegex = new Regex(def.RegExpression, options);
             if (!String.IsNullOrEmpty(def.NegateExpression))
             {
