@@ -58,9 +58,7 @@ namespace DLPScanner
                 {
                     // We get the full path to the EXE file and extract the directory name
                     // from the Location property.
-                    currentExePath = Assembly.GetExecutingAssembly().Location;
-                    int lastBackslashPos = currentExePath.LastIndexOf('\\');
-                    currentExePath = currentExePath.Substring(0, lastBackslashPos);
+                    currentExePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 }
                 return currentExePath;
             }
@@ -974,6 +972,9 @@ namespace DLPScanner
         /// </summary>
         private static void InitConsole()
         {
+            // Windows only: elsewhere the process keeps the console it was started from.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return;
             AllocConsole();
             IntPtr stdHandle = GetStdHandle(STD_OUTPUT_HANDLE);
             var safeFileHandle = new Microsoft.Win32.SafeHandles.SafeFileHandle(stdHandle, true);

@@ -99,6 +99,10 @@ namespace DLPScanner
                 _extraScanOptions = options.PerScanExtraScanOptions;
             }
 
+            // The test modes pass no options: the console's default settings stand in.
+            if (_extraScanOptions == null)
+                _extraScanOptions = new ExtraScanOptions { MaxHitsPerFileForPattern = 1000, MaxCutOffFilesForPattern = 100 };
+
 
             
             _targetInfo = new TargetInfo(pathList);

@@ -209,6 +209,7 @@ namespace DLPScanner
             }
 
             // Get the domain name
+            try {
             var query2 = new SelectQuery("Win32_ComputerSystem");
 
             using (var searcher = new ManagementObjectSearcher(query2))
@@ -229,6 +230,10 @@ namespace DLPScanner
                     DomainName = (string) share["domain"];
                 }
             }             
+            } catch (NotImplementedException) {
+                // No WMI here (Mono): the domain of the user the scanner runs as.
+                DomainName = Environment.UserDomainName;
+            }
             
         }
 

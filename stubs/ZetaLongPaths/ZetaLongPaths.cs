@@ -43,6 +43,20 @@ namespace ZetaLongPaths
         public long Length { get { return _info.Length; } }
         public bool Exists { get { return File.Exists(_info.FullName); } }
         public long GetLength() { return _info.Length; }
+        public Native.FileAttributes GetAttributes() { return (Native.FileAttributes)_info.Attributes; }
+
+        /// <summary>True when the file can be opened for reading.</summary>
+        public bool CheckAccess()
+        {
+            try { using (_info.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) return true; }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { return false; }
+        }
+
+        public void SetLength(long length)
+        {
+            using (var stream = _info.Open(FileMode.Open, FileAccess.Write, FileShare.ReadWrite)) stream.SetLength(length);
+        }
+
         public override string ToString() { return FullName; }
     }
 

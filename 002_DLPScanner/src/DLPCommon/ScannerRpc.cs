@@ -81,7 +81,7 @@ namespace DLPCommon
       var rc = Scanner.Instance.GetProgress(scanId, id);
       // Status is read separately from progress, so the two may reflect slightly different
       // moments.
-      rc.Status = Scanner.Instance.GetStatus(scanId, id);
+      rc.Status = (ScanStatus)Scanner.Instance.GetStatus(scanId, id);
       return rc;
     }
 

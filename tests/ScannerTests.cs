@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Threading;
+using CommandLine;
+using DLPCommon;
+using DLPScanner;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace DLP.Tests
+{
+    /// <summary>
+    /// The scanner (002) as the console drives it: the real DLPScanner.exe as a child process for
+    /// the RPC server, ScannerRpc in this process for scan tasks (Scanner.Instance is shared, so
+    /// these tests run one after another).
+    /// </summary>
+    public class ScannerTests
+    {
+        static ScannerTests()
+        {
+            ChannelServices.RegisterChannel(new IpcClientChannel(), false);
+            ChannelServices.RegisterChannel(new TcpClientChannel(), false);
+            new CommandLineParser().ParseArguments(new string[0], ProgramOptions.Instance);
+            Scanner.Instance.StartScanTaskExecutor();
+        }
+
+        private static readonly string ScannerExe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DLPScanner.exe");
+
+        private static string TempFolder()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "dlp-scan-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>a.txt two e-mails and "Test", sub/b.txt one of each, c.txt neither, d.bin binary.</summary>
+        private static string SampleFolder()
+        {
+            var dir = TempFolder();
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "Contact john.doe@example.com for the Test.\nAnother: jane@corp.org\n");
+            File.WriteAllText(Path.Combine(dir, "sub", "b.txt"), "Test line with mail bob@test.net\n", new System.Text.UnicodeEncoding());
+            File.WriteAllText(Path.Combine(dir, "c.txt"), "nothing here\n");
+            File.WriteAllBytes(Path.Combine(dir, "d.bin"), new byte[] { 0, 1, 2, 3, 0xFF, 0, 7, 8 });
+            return dir;
+        }
+
+        private static List<PatternDefinition> Definitions()
+        {
+            var email = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Regex, Name = "e-mail", Value = @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+", NumMatches = 1 };
+            var keyword = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Keyword, Name = "keyword", Value = "Test", NumMatches = 1 };
+            var notDocument = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Exception, Name = "Unsupported File Type" };
+            var root = new PatternDefinition { PatternId = PatternDefinition.RootPatternGuid, Type = PatternDefinition.Types.Root, ChildrenIds = new List<Guid> { email.PatternId, keyword.PatternId } };
+            return new List<PatternDefinition> { email, keyword, notDocument, root };
+        }
+
+        private static ScanProgress WaitUntil(ScannerRpc rpc, ScanId scan, int id, Func<ScanProgress, bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            ScanProgress progress;
+            while (!done(progress = rpc.GetProgress(scan, id)) && watch.ElapsedMilliseconds < 60000)
+                Thread.Sleep(20);
+            return progress;
+        }
+
+        private static List<string> Query(string dbFile, string sql)
+        {
+            var rows = new List<string>();
+            using (var connection = new SqliteConnection("Data Source=" + dbFile + ";Version=3"))
+            {
+                connection.Open();
+                using (var command = new SqliteCommand(sql, connection))
+                using (var reader = command.ExecuteReader())
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(string.Join("|", values));
+                    }
+            }
+            return rows;
+        }
+
+        [Fact]
+        public void RpcServerAnswersPingOverIpcAndTcpAndQuitEndsIt()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var ready = new ManualResetEvent(false);
+            var start = new ProcessStartInfo("mono", "\"" + ScannerExe + "\" --port " + port)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true
+            };
+            var output = new System.Text.StringBuilder();
+            using (var process = Process.Start(start))
+            {
+                process.OutputDataReceived += (o, e) => { output.AppendLine(e.Data); if (e.Data != null && e.Data.StartsWith("IPC Listening on")) ready.Set(); };
+                process.ErrorDataReceived += (o, e) => output.AppendLine(e.Data);
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                try
+                {
+                    var watch = Stopwatch.StartNew();
+                    while (!ready.WaitOne(100) && !process.HasExited && watch.ElapsedMilliseconds < 60000) { }
+                    Assert.True(ready.WaitOne(0), "the scanner did not open its channels: " + output);
+                    var ipc = (IScannerRpc)Activator.GetObject(typeof(IScannerRpc), "ipc://localhost:" + port + "/ScannerRpc");
+                    var tcp = (IScannerRpc)Activator.GetObject(typeof(IScannerRpc), "tcp://127.0.0.1:" + port + "/ScannerRpc");
+                    Assert.True(ipc.Ping());
+                    Assert.True(tcp.Ping());
+                    ipc.Quit();
+                    Assert.True(process.WaitForExit(30000), "Quit did not end the scanner");
+                }
+                finally
+                {
+                    if (!process.HasExited) process.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void ScanOfAFolderRecordsEachMatchWithItsFileAndFolder()
+        {
+            var rpc = new ScannerRpc();
+            var scan = new ScanId(Guid.NewGuid(), "rpc-test");
+            var definitions = Definitions();
+            var response = rpc.StartScanning(scan, SampleFolder(), definitions, null, null, null);
+            Assert.Equal(Errors.NoError, response.Error);
+
+            var progress = WaitUntil(rpc, scan, response.ScanTaskId, p => p.Status == ScanStatus.Completed);
+            Assert.Equal(ScanStatus.Completed, progress.Status);
+            Assert.Equal(4, progress.ProcessedObjects);
+            Assert.Equal(5, progress.MatchesCount);
+            Assert.Equal(4, progress.TotalFiles);
+            Assert.True(progress.TotalFilesCounted);
+
+            string db = "rpc-test-" + response.ScanTaskId;
+            string email = definitions[0].PatternId.ToString(), keyword = definitions[1].PatternId.ToString();
+            var secrets = Query(db, "SELECT d.Path, f.Name, s.PatternId, s.Match FROM Secrets s JOIN Files f ON f.FileId = s.FileId " +
+                                    "JOIN Folders d ON d.FolderId = s.FolderId ORDER BY f.Name, s.SecretId");
+            Assert.Equal(new[]
+            {
+                "|a.txt|" + email + "|john.doe@example.com", "|a.txt|" + email + "|jane@corp.org", "|a.txt|" + keyword + "|Test",
+                "sub|b.txt|" + email + "|bob@test.net", "sub|b.txt|" + keyword + "|Test",
+                "|d.bin|" + definitions[2].PatternId + "|Unsupported File Type"
+            }, secrets);
+            Assert.Equal(new[] { "a.txt|" + email + "|2", "b.txt|" + email + "|1" },
+                Query(db, "SELECT f.Name, t.PatternId, t.HitsCount FROM SecretStats t JOIN Files f ON f.FileId = t.FileId WHERE t.PatternId = '" + email + "' ORDER BY f.Name"));
+            Assert.Equal(new[] { "3|2|2|1" }, Query(db, "SELECT TotalHitsCount1, TotalHitsCount2, TotalFilesCount1, TotalFilesCount2 FROM Stats WHERE PatternId = '" + email + "'"));
+            Assert.Equal(new[] { "2|4|2|2" }, Query(db, "SELECT FoldersCount, FilesCount, FilesWithHits1, TotalFilesCount1 FROM Resources"));
+        }
+
+        [Fact]
+        public void ScanOfAMissingPathEndsWithAnError()
+        {
+            var rpc = new ScannerRpc();
+            var scan = new ScanId(Guid.NewGuid(), "rpc-missing");
+            var response = rpc.StartScanning(scan, Path.Combine(TempFolder(), "missing"), Definitions(), null, null, null);
+
+            var progress = WaitUntil(rpc, scan, response.ScanTaskId, p => p.Status == ScanStatus.Error);
+            Assert.Equal(ScanStatus.Error, progress.Status);
+            Assert.Equal(Errors.AccessDenied, progress.Error);
+            Assert.Equal(0, rpc.GetProgress(scan, response.ScanTaskId + 1000).ProcessedObjects);
+        }
+    }
+}
