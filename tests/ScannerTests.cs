@@ -18,9 +18,13 @@ namespace DLP.Tests
 {
     /// <summary>
     /// The scanner (002) as the console drives it: the real DLPScanner.exe as a child process for
-    /// the RPC server, ScannerRpc in this process for scan tasks (Scanner.Instance is shared, so
-    /// these tests run one after another).
+    /// the RPC server, ScannerRpc in this process for scan tasks. Scanner.Instance is shared, so
+    /// these tests run one after another, and apart from the other tests, which time threads.
     /// </summary>
+    [CollectionDefinition("Scanner", DisableParallelization = true)]
+    public class ScannerCollection { }
+
+    [Collection("Scanner")]
     public class ScannerTests
     {
         static ScannerTests()
@@ -40,7 +44,10 @@ namespace DLP.Tests
             return dir;
         }
 
-        /// <summary>a.txt two e-mails and "Test", sub/b.txt one of each, c.txt neither, d.bin binary.</summary>
+        /// <summary>
+        /// a.txt two e-mails and "Test", sub/b.txt (UTF-16) one of each, c.txt neither, d.bin binary,
+        /// e.zip an encrypted ZIP entry.
+        /// </summary>
         private static string SampleFolder()
         {
             var dir = TempFolder();
@@ -49,6 +56,7 @@ namespace DLP.Tests
             File.WriteAllText(Path.Combine(dir, "sub", "b.txt"), "Test line with mail bob@test.net\n", new System.Text.UnicodeEncoding());
             File.WriteAllText(Path.Combine(dir, "c.txt"), "nothing here\n");
             File.WriteAllBytes(Path.Combine(dir, "d.bin"), new byte[] { 0, 1, 2, 3, 0xFF, 0, 7, 8 });
+            File.WriteAllBytes(Path.Combine(dir, "e.zip"), new byte[] { (byte)'P', (byte)'K', 3, 4, 20, 0, 1, 0, 8, 0 });
             return dir;
         }
 
@@ -57,8 +65,9 @@ namespace DLP.Tests
             var email = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Regex, Name = "e-mail", Value = @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+", NumMatches = 1 };
             var keyword = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Keyword, Name = "keyword", Value = "Test", NumMatches = 1 };
             var notDocument = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Exception, Name = "Unsupported File Type" };
+            var password = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Exception, Name = "Password protected" };
             var root = new PatternDefinition { PatternId = PatternDefinition.RootPatternGuid, Type = PatternDefinition.Types.Root, ChildrenIds = new List<Guid> { email.PatternId, keyword.PatternId } };
-            return new List<PatternDefinition> { email, keyword, notDocument, root };
+            return new List<PatternDefinition> { email, keyword, notDocument, password, root };
         }
 
         private static ScanProgress WaitUntil(ScannerRpc rpc, ScanId scan, int id, Func<ScanProgress, bool> done)
@@ -107,8 +116,8 @@ namespace DLP.Tests
             var output = new System.Text.StringBuilder();
             using (var process = Process.Start(start))
             {
-                process.OutputDataReceived += (o, e) => { output.AppendLine(e.Data); if (e.Data != null && e.Data.StartsWith("IPC Listening on")) ready.Set(); };
-                process.ErrorDataReceived += (o, e) => output.AppendLine(e.Data);
+                process.OutputDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); if (e.Data != null && e.Data.StartsWith("IPC Listening on")) ready.Set(); };
+                process.ErrorDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); };
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
                 try
@@ -136,14 +145,15 @@ namespace DLP.Tests
             var rpc = new ScannerRpc();
             var scan = new ScanId(Guid.NewGuid(), "rpc-test");
             var definitions = Definitions();
-            var response = rpc.StartScanning(scan, SampleFolder(), definitions, null, null, null);
+            var folder = SampleFolder();
+            var response = rpc.StartScanning(scan, folder, definitions, null, null, null);
             Assert.Equal(Errors.NoError, response.Error);
 
             var progress = WaitUntil(rpc, scan, response.ScanTaskId, p => p.Status == ScanStatus.Completed);
             Assert.Equal(ScanStatus.Completed, progress.Status);
-            Assert.Equal(4, progress.ProcessedObjects);
+            Assert.Equal(5, progress.ProcessedObjects);
             Assert.Equal(5, progress.MatchesCount);
-            Assert.Equal(4, progress.TotalFiles);
+            Assert.Equal(5, progress.TotalFiles);
             Assert.True(progress.TotalFilesCounted);
 
             string db = "rpc-test-" + response.ScanTaskId;
@@ -154,12 +164,13 @@ namespace DLP.Tests
             {
                 "|a.txt|" + email + "|john.doe@example.com", "|a.txt|" + email + "|jane@corp.org", "|a.txt|" + keyword + "|Test",
                 "sub|b.txt|" + email + "|bob@test.net", "sub|b.txt|" + keyword + "|Test",
-                "|d.bin|" + definitions[2].PatternId + "|Unsupported File Type"
+                "|d.bin|" + definitions[2].PatternId + "|Unsupported File Type",
+                "|e.zip|" + definitions[3].PatternId + "|" + Path.Combine(folder, "e.zip"), "|e.zip|" + definitions[2].PatternId + "|Unsupported File Type"
             }, secrets);
             Assert.Equal(new[] { "a.txt|" + email + "|2", "b.txt|" + email + "|1" },
                 Query(db, "SELECT f.Name, t.PatternId, t.HitsCount FROM SecretStats t JOIN Files f ON f.FileId = t.FileId WHERE t.PatternId = '" + email + "' ORDER BY f.Name"));
             Assert.Equal(new[] { "3|2|2|1" }, Query(db, "SELECT TotalHitsCount1, TotalHitsCount2, TotalFilesCount1, TotalFilesCount2 FROM Stats WHERE PatternId = '" + email + "'"));
-            Assert.Equal(new[] { "2|4|2|2" }, Query(db, "SELECT FoldersCount, FilesCount, FilesWithHits1, TotalFilesCount1 FROM Resources"));
+            Assert.Equal(new[] { "2|5|2|2" }, Query(db, "SELECT FoldersCount, FilesCount, FilesWithHits1, TotalFilesCount1 FROM Resources"));
         }
 
         [Fact]

@@ -520,7 +520,7 @@ namespace DLPScanner
             {
               logger.Warn("Password protection error: file {0}", fileName);
               if (OnPasswordProtectedFile != null)
-                OnPasswordProtectedFile(string.Empty);
+                OnPasswordProtectedFile(fileName);
             }            
           }
           else
