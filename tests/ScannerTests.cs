@@ -60,6 +60,14 @@ namespace DLP.Tests
             return dir;
         }
 
+        private static string ManyFiles(int count)
+        {
+            var dir = TempFolder();
+            for (int i = 0; i < count; i++)
+                File.WriteAllText(Path.Combine(dir, "f" + i + ".txt"), "mail user" + i + "@example.com\n");
+            return dir;
+        }
+
         private static List<PatternDefinition> Definitions()
         {
             var email = new PatternDefinition { PatternId = Guid.NewGuid(), Type = PatternDefinition.Types.Regex, Name = "e-mail", Value = @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+", NumMatches = 1 };
@@ -97,6 +105,37 @@ namespace DLP.Tests
             return rows;
         }
 
+        /// <summary>Starts DLPScanner.exe under mono; its output, both streams, goes to output.</summary>
+        private static Process StartScanner(string arguments, System.Text.StringBuilder output)
+        {
+            var start = new ProcessStartInfo("mono", "\"" + ScannerExe + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true
+            };
+            var process = Process.Start(start);
+            process.OutputDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            process.StandardInput.Close();
+            return process;
+        }
+
+        /// <summary>Runs a test mode to its end ("Press any key" reads the closed input).</summary>
+        private static string RunScanner(string arguments)
+        {
+            var output = new System.Text.StringBuilder();
+            using (var process = StartScanner(arguments, output))
+            {
+                if (!process.WaitForExit(60000)) process.Kill();
+                process.WaitForExit();
+                lock (output) return output.ToString();
+            }
+        }
+
         [Fact]
         public void RpcServerAnswersPingOverIpcAndTcpAndQuitEndsIt()
         {
@@ -105,26 +144,16 @@ namespace DLP.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            var ready = new ManualResetEvent(false);
-            var start = new ProcessStartInfo("mono", "\"" + ScannerExe + "\" --port " + port)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                RedirectStandardInput = true
-            };
             var output = new System.Text.StringBuilder();
-            using (var process = Process.Start(start))
+            using (var process = StartScanner("--port " + port, output))
             {
-                process.OutputDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); if (e.Data != null && e.Data.StartsWith("IPC Listening on")) ready.Set(); };
-                process.ErrorDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
                 try
                 {
                     var watch = Stopwatch.StartNew();
-                    while (!ready.WaitOne(100) && !process.HasExited && watch.ElapsedMilliseconds < 60000) { }
-                    Assert.True(ready.WaitOne(0), "the scanner did not open its channels: " + output);
+                    Func<bool> ready = () => { lock (output) return output.ToString().Contains("IPC Listening on"); };
+                    while (!ready() && !process.HasExited && watch.ElapsedMilliseconds < 60000)
+                        Thread.Sleep(100);
+                    Assert.True(ready(), "the scanner did not open its channels: " + output);
                     var ipc = (IScannerRpc)Activator.GetObject(typeof(IScannerRpc), "ipc://localhost:" + port + "/ScannerRpc");
                     var tcp = (IScannerRpc)Activator.GetObject(typeof(IScannerRpc), "tcp://127.0.0.1:" + port + "/ScannerRpc");
                     Assert.True(ipc.Ping());
@@ -137,6 +166,39 @@ namespace DLP.Tests
                     if (!process.HasExited) process.Kill();
                 }
             }
+        }
+
+        [Fact]
+        public void TraverseTestCountsFilesAndFolders()
+        {
+            var folder = SampleFolder();
+            var missing = Path.Combine(folder, "missing");
+            string output = RunScanner("--mode traversetest --pathlist " + folder + " " + missing);
+
+            Assert.Contains("traversed 5 files, 2 directories", output);
+            Assert.Contains("Path does not exist", output);
+            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "traversetest.log"));
+            Assert.Contains("Traversing path " + folder + Environment.NewLine + "Traversing took ", log);
+        }
+
+        [Fact]
+        public void IsysTestWritesTheChunkSizesOfEachFile()
+        {
+            var folder = SampleFolder();
+            string output = RunScanner("--mode isystest --pathlist " + folder);
+
+            Assert.Contains("file " + Path.Combine(folder, "sub", "b.txt") + " has been processed by welroBex in ", output);
+            var lines = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "isystest.txt"));
+            Func<string, int, string> after = (name, k) =>
+            {
+                int i = Array.IndexOf(lines, "Processing file " + Path.Combine(folder, name)) + k;
+                return i < lines.Length ? lines[i] : "";
+            };
+            Assert.Equal("Got chunk, 66 bytes in length", after("a.txt", 2));
+            Assert.Equal("Got chunk, 33 bytes in length", after(Path.Combine("sub", "b.txt"), 2));
+            Assert.Contains("Processing file " + Path.Combine(folder, "d.bin"), lines);
+            Assert.NotEqual("--- begin chunk ---", after("d.bin", 1));
+            Assert.NotEqual("--- begin chunk ---", after("e.zip", 1));
         }
 
         [Fact]
@@ -184,6 +246,64 @@ namespace DLP.Tests
             Assert.Equal(ScanStatus.Error, progress.Status);
             Assert.Equal(Errors.AccessDenied, progress.Error);
             Assert.Equal(0, rpc.GetProgress(scan, response.ScanTaskId + 1000).ProcessedObjects);
+        }
+    
+        [Fact]
+        public void PauseHoldsARunningTaskAndResumeCompletesIt()
+        {
+            var rpc = new ScannerRpc();
+            var scan = new ScanId(Guid.NewGuid(), "rpc-pause");
+            int id = rpc.StartScanning(scan, ManyFiles(3000), Definitions(), null, null, null).ScanTaskId;
+            WaitUntil(rpc, scan, id, p => p.ProcessedObjects > 0);
+
+            rpc.PauseScanning(scan, id);
+            Thread.Sleep(300);
+            var paused = rpc.GetProgress(scan, id);
+            Thread.Sleep(500);
+            var later = rpc.GetProgress(scan, id);
+            Assert.Equal(ScanStatus.Paused, later.Status);
+            Assert.Equal(paused.ProcessedObjects, later.ProcessedObjects);
+            Assert.Equal(paused.TotalFiles, later.TotalFiles);
+            Assert.True(later.ProcessedObjects < 3000);
+
+            rpc.ResumeScanning(scan, id);
+            var done = WaitUntil(rpc, scan, id, p => p.Status == ScanStatus.Completed);
+            Assert.Equal(ScanStatus.Completed, done.Status);
+            Assert.Equal(3000, done.ProcessedObjects);
+        }
+
+        [Fact]
+        public void StopEndsTheRunningTaskAndItsScansQueueWhileOtherTasksWaitForTheSlot()
+        {
+            var rpc = new ScannerRpc();
+            var big = ManyFiles(3000);
+            var stopped = new ScanId(Guid.NewGuid(), "rpc-stop");
+            var other = new ScanId(Guid.NewGuid(), "rpc-queued");
+            Scanner.Instance.ScanTaskExecutor.TotalTasksAllowed = 1;
+            try
+            {
+                int running = rpc.StartScanning(stopped, big, Definitions(), null, null, null).ScanTaskId;
+                int waiting = rpc.StartScanning(other, SampleFolder(), Definitions(), null, null, null).ScanTaskId;
+                int sameScan = rpc.StartScanning(stopped, big, Definitions(), null, null, null).ScanTaskId;
+                WaitUntil(rpc, stopped, running, p => p.ProcessedObjects > 0);
+                Assert.True(rpc.GetProgress(other, waiting).IsQueued);
+                Assert.True(rpc.GetProgress(stopped, sameScan).IsQueued);
+
+                rpc.StopScanning(stopped, running);
+                var progress = rpc.GetProgress(stopped, running);
+                Assert.Equal(ScanStatus.Stopped, progress.Status);
+                Assert.True(progress.ProcessedObjects < 3000);
+                Assert.False(rpc.GetProgress(stopped, sameScan).IsQueued);
+                long files = long.Parse(Query("rpc-stop-" + running, "SELECT count(*) FROM Files")[0]);
+                Assert.InRange(files, Math.Max(1, progress.ProcessedObjects), progress.ProcessedObjects + 1);
+
+                Assert.Equal(ScanStatus.Completed, WaitUntil(rpc, other, waiting, p => p.Status == ScanStatus.Completed).Status);
+                Assert.Equal(0, rpc.GetProgress(stopped, sameScan).ProcessedObjects);
+            }
+            finally
+            {
+                Scanner.Instance.ScanTaskExecutor.TotalTasksAllowed = 5;
+            }
         }
     }
 }

@@ -45,6 +45,9 @@ namespace DLPScanner
                 _connection.Open();
                 _transaction = _connection.BeginTransaction();
                 Execute(DLPQueries.DLPCreationScript);
+                // The tables are there at once, even for a task that is stopped before it runs.
+                _transaction.Commit();
+                _transaction = _connection.BeginTransaction();
                 logger.Info("Task database {0} created", dbFileName);
             }
             catch (Exception e)
