@@ -162,6 +162,7 @@ namespace DLPController.Common.Scanning
         private readonly int _interval;
         private readonly List<WatchedTask> _tasks = new List<WatchedTask>();
         private bool _notifyScannerDone;
+        private bool _watchedSinceDone;
 
         public ScannerWatcher(ScannerControlTask controller, string host, int port, int interval)
         {
@@ -190,6 +191,7 @@ namespace DLPController.Common.Scanning
             lock (_tasks)
             {
                 _tasks.Add(new WatchedTask { ScanId = scanId, Target = target });
+                _watchedSinceDone = true;
             }
         }
 
@@ -211,10 +213,13 @@ namespace DLPController.Common.Scanning
                    (progress.Status == ScanStatus.Stopped && !progress.IsQueued);
         }
 
+        /// <summary>
+        /// Runs until stopped; each time the tasks it watched have all ended it tells the control
+        /// task once.
+        /// </summary>
         protected override void Execute()
         {
             CurrentStatus = Status.Running;
-            bool done = false;
             while (!ShutdownEvent.WaitOne(_interval))
             {
                 List<WatchedTask> tasks;
@@ -225,17 +230,18 @@ namespace DLPController.Common.Scanning
                 foreach (var task in tasks)
                     Poll(task);
 
+                bool done;
                 lock (_tasks)
                 {
-                    done = _tasks.Count == 0 && _notifyScannerDone;
+                    done = _tasks.Count == 0 && _notifyScannerDone && _watchedSinceDone;
+                    if (done)
+                        _watchedSinceDone = false;
                 }
                 if (done)
-                    break;
+                    _controller.NotifyScannerDone(this);
             }
             CurrentStatus = Status.Stopped;
             CompletedEvent.Set();
-            if (done)
-                _controller.NotifyScannerDone(this);
         }
 
         private void Poll(WatchedTask task)
