@@ -208,7 +208,7 @@ namespace DLP.Tests
             var scan = new ScanId(Guid.NewGuid(), "rpc-test");
             var definitions = Definitions();
             var folder = SampleFolder();
-            var response = rpc.StartScanning(scan, folder, definitions, null, null, null);
+            var response = rpc.StartScanning(scan, folder + Path.DirectorySeparatorChar, definitions, null, null, null);
             Assert.Equal(Errors.NoError, response.Error);
 
             var progress = WaitUntil(rpc, scan, response.ScanTaskId, p => p.Status == ScanStatus.Completed);

@@ -204,8 +204,10 @@ namespace DLPScanner
                     ResourceName = parts[0];
                     ResourceType = ResourceTypes.Drive;
                 }
-                // For "c:\data" the resource name is "c:" and the length is 2.
-                ResourcePathLength = parts[0].Length;                
+                // For "c:\data" the resource name is "c:" and the length is 2. A path with no
+                // backslash (Unix) is the resource whole; a trailing separator is not counted, so
+                // its subfolders keep their first letter.
+                ResourcePathLength = parts[0].TrimEnd(System.IO.Path.DirectorySeparatorChar).Length;                
             }
 
             // Get the domain name
