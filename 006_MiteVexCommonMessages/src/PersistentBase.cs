@@ -62,17 +62,6 @@ namespace MiteVex.Common.Messages {
 		}
 
 		/// <summary>
-		/// Throws the NvValidationException that innerValidate filled, if any.
-		/// </summary>
-		public void Validate() {
-			NvValidationException validationException = null;
-			innerValidate(ref validationException);
-			if (validationException != null) {
-				throw validationException;
-			}
-		}
-
-		/// <summary>
 		/// Subclasses register their errors here, creating the exception on the first one.
 		/// </summary>
 		protected virtual void innerValidate(ref NvValidationException validationException) {
