@@ -227,7 +227,7 @@ namespace DLPConsoleWPF.Dialogs
                 if (selectedHostsVM.Count > 0)
                 {
                     // Opens the profile page of the first selected host, in list order.
-                    Navigate.Execute(string.Format("Host:{0}:Profile", selectedHostsVM[0].Name), MasterPage.CurrentMasterPage);
+                    Commands.Navigate.Execute(string.Format("Host:{0}:Profile", selectedHostsVM[0].Name), MasterPage.CurrentMasterPage);
                 }
             }
             return true;

@@ -289,8 +289,8 @@ namespace DLPConsoleWPF.Dialogs
         }
         private class IpScannerPool
         {
-            private ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler> ActiveScanners;
-            private ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler> PassiveScanners;
+            private System.Collections.Concurrent.ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler> ActiveScanners;
+            private System.Collections.Concurrent.ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler> PassiveScanners;
             
             private System.Threading.EventWaitHandle Handle;
             private int MaxCount;
@@ -300,8 +300,8 @@ namespace DLPConsoleWPF.Dialogs
             public IpScannerPool(int MaxCount)
             {
                 this.MaxCount = MaxCount;
-                this.ActiveScanners = new ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler>();
-                this.PassiveScanners = new ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler>();
+                this.ActiveScanners = new System.Collections.Concurrent.ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler>();
+                this.PassiveScanners = new System.Collections.Concurrent.ConcurrentDictionary<IpScanner, IpScanner.OnFinishedHandler>();
                 
                 Handle = new EventWaitHandle(false, EventResetMode.AutoReset);
             }

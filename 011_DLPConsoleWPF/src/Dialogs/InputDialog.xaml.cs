@@ -3,6 +3,11 @@ using System.Windows.Input;
 
 namespace DLPConsoleWPF.Dialogs
 {
+	/// <summary>
+	/// Decides whether the typed input is accepted; false keeps the dialog open.
+	/// </summary>
+	public delegate bool Validator(string input);
+
 	public partial class InputDialog
 	{
 		/// <summary>

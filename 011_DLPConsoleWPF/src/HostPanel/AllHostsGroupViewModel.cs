@@ -15,7 +15,7 @@ namespace DLPConsoleWPF.HostPanel
 			{
 			    if (Children == null)
 			    {
-			        Children = new ObservableCollectionEx<HostsPanelItemViewModel>();
+			        _children = new ObservableCollectionEx<HostsPanelItemViewModel>();
 			    }
 
 				// A copy: edits to the result leave Children unchanged.
@@ -27,7 +27,7 @@ namespace DLPConsoleWPF.HostPanel
 				// Null or the same instance keeps Children, yet the full update still fires.
 				if (!ReferenceEquals(Children, value) && value != null)
 				{
-					Children = value;
+					_children = value;
 
 					foreach (HostsPanelItemViewModel child in Children)
 					{

@@ -74,17 +74,17 @@ namespace DLPConsoleWPF.HostPanel
         {
             get
             {
-                if (children == null) children = new ObservableCollectionEx<HostsPanelItemViewModel>() { };
+                if (_children == null) _children = new ObservableCollectionEx<HostsPanelItemViewModel>() { };
                 // Returns a new copy on each get. Bindings see a snapshot, and adding to the
                 // result does not change children.
-                return new ObservableCollectionEx<HostsPanelItemViewModel>(children);
+                return new ObservableCollectionEx<HostsPanelItemViewModel>(_children);
             }
             set
             {
-                if (children != value && value != null)
+                if (_children != value && value != null)
                 {
-                    children = value;
-                    foreach (var child in children) child.Parent = this;
+                    _children = value;
+                    foreach (var child in _children) child.Parent = this;
                     NotifyPropertyChanged("Children");
                     NotifyPropertyChanged("Offline");
                     NotifyPropertyChanged("AccessDenied");

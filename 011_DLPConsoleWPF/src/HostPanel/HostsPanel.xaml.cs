@@ -11,6 +11,8 @@ using NLog;
 
 namespace DLPConsoleWPF.HostPanel
 {
+    using MenuItem = System.Windows.Controls.MenuItem;
+
     /// <summary>
     ///     Interaction logic for HostsPanel.xaml
     /// </summary>
@@ -51,6 +53,14 @@ namespace DLPConsoleWPF.HostPanel
         {
             InitializeComponent();
             AllowMultiSelection(HostsTreeView);
+        }
+
+        /// <summary>
+        /// The tree's view model, declared as a resource in the XAML (a resource gets no field).
+        /// </summary>
+        public HostsPanelViewModel HostsPanelViewModel
+        {
+            get { return (HostsPanelViewModel)Resources["HostsPanelViewModel"]; }
         }
 
         public bool IsLastActivated

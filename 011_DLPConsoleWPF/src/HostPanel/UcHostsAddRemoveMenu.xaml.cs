@@ -10,6 +10,8 @@ using System;
 
 namespace DLPConsoleWPF.HostPanel
 {
+    using MenuItem = System.Windows.Controls.MenuItem;
+
     public partial class UcHostsAddRemoveMenu : UserControl
     {
         /* Commands */

@@ -110,7 +110,7 @@ namespace DLPConsoleWPF.Screens {
                     if (_isUseDefaultCredentials == null) return null;
                     return !(_isUseDefaultCredentials ?? false);
                 }
-                set { _isUseDefaultCredentials = value == null ? null : !(value ?? false); }
+                set { _isUseDefaultCredentials = value == null ? (bool?)null : !(value ?? false); }
             }
 
             private string _userName;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using DLPConsoleWPF.Core;
+using CategoryResults = DLPConsoleWPF.Core.ShareProfile.CategoryResults;
 
 namespace DLPConsoleWPF.Screens.HostProfile
     {
