@@ -60,11 +60,9 @@ namespace DLPConsoleWPF
                 // Computed once and cached; an empty string means not yet computed.
                 if (currentExePath == string.Empty)
                 {
-                    currentExePath = Assembly.GetExecutingAssembly().Location;
-                    // Cuts the path at the last backslash to drop the file name, e.g.
-                    // "C:\App\Console.exe" becomes "C:\App". The result has no trailing backslash.
-                    int exeIndex = currentExePath.LastIndexOf('\\');
-                    currentExePath = currentExePath.Substring(0, exeIndex);
+                    // Drops the file name, e.g. "C:\App\Console.exe" becomes "C:\App". The
+                    // result has no trailing separator.
+                    currentExePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 }
 
                 return currentExePath;

@@ -18,6 +18,12 @@ namespace DLPConsoleWPF.Common
         public static readonly RoutedCommand RenameGroup = new RoutedCommand("RenameGroup", typeof(Commands));
 
         public static RoutedCommand CmdUpdateHelpText = new RoutedCommand("CmdUpdateHelpText", typeof(Commands));
+        // MasterPage binds it under this name.
+        public static RoutedCommand UpdateHelpText = CmdUpdateHelpText;
+
+        // Raised by the scan and host summaries with what their details page is to show.
+        public static RoutedCommand ShowDetailsFromScanSummary = new RoutedCommand("ShowDetailsFromScanSummary", typeof(Commands));
+        public static RoutedCommand ShowDetailsFromHostSummary = new RoutedCommand("ShowDetailsFromHostSummary", typeof(Commands));
 
         public static RoutedCommand CreateScanForHost = new RoutedCommand("CreateScanForHost", typeof(Commands));
     }
