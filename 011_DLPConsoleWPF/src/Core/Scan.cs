@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using DLPCommon;
@@ -50,6 +51,7 @@ namespace DLPConsoleWPF.Core
         private readonly object _lock = new object();
         private readonly List<ScanTarget> _activeTargets = new List<ScanTarget>();
         private ScanId _scanId;
+        private DateTime _runTime;
         private States _state = States.Done;
         private Modes _currentMode = Modes.Normal;
 
@@ -166,6 +168,9 @@ namespace DLPConsoleWPF.Core
                     return;
                 _currentMode = mode;
                 _scanId = new ScanId(Id, Name);
+                // Whole seconds: the run's results folder and history entry are named by it.
+                var now = DateTime.Now;
+                _runTime = new DateTime(now.Ticks - now.Ticks % TimeSpan.TicksPerSecond);
                 _activeTargets.Clear();
                 _activeTargets.AddRange(targets);
                 _state = States.Initializing;
@@ -261,20 +266,43 @@ namespace DLPConsoleWPF.Core
                     return;
                 last = _activeTargets.Count == 0;
             }
+            int taskId = target.ScanTaskId;
             target.ScanTaskId = -1;
             if (progress.Status == ScanStatus.Completed)
-                TargetDone(target);
+                TargetDone(target, taskId);
             if (last)
                 Finish();
         }
 
         /// <summary>
-        /// A target's results stay in its task database on the scanner's host.
+        /// Brings the target's task database (named by the scanner "&lt;scan name&gt;-&lt;task id&gt;")
+        /// from the scanner's host into this run's results folder and records the run in the
+        /// scan's history; OnTargetDone gets the local path, or null when the copy failed.
         /// </summary>
-        private void TargetDone(ScanTarget target)
+        private void TargetDone(ScanTarget target, int taskId)
         {
+            string dbPath = ScanResults.TargetDbPath(Id, _runTime, target);
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+                var host = target.Share.Host;
+                bool remote = target.IsRemote;
+                DLPScanner.DownloadDB(remote ? "localhost" : host.Name, remote ? null : host.GetUser(), remote ? null : host.GetPassword(),
+                    remote, FileUtils.PurifiedPath(_scanId.Value) + "-" + taskId, dbPath);
+                lock (DLPDbContext.Instance.DbLock)
+                {
+                    if (!HistoryList.Any(h => h.ScanDateTime == _runTime))
+                        HistoryList.Add(new ScanHistory { Scan = this, ScanDateTime = _runTime });
+                    LastScanDateTime = _runTime;
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error("Scan {0}: results of {1} not downloaded: {2}", Name, target.UncPath, ex);
+                dbPath = null;
+            }
             if (OnTargetDone != null)
-                OnTargetDone(target, null);
+                OnTargetDone(target, dbPath);
         }
 
         private void Finish()
