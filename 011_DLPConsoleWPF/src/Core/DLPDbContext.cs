@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Data.Entity.Core.Common;
@@ -8,6 +9,7 @@ using System.Data.Entity.Infrastructure;
 using System.Data.SQLite;
 using System.Data.SQLite.EF6;
 using System.Linq;
+using System.Security.Cryptography;
 
 namespace DLPConsoleWPF.Core
 {
@@ -42,8 +44,8 @@ namespace DLPConsoleWPF.Core
     }
 
     /// <summary>
-    /// The console's database: one SQLite file beside the program, encrypted with the password the
-    /// user sets at the first start and gives at each later one. Its tables are made by the
+    /// The console's database: one SQLite file beside the program, opened with the password the
+    /// user sets at the first start and gives at each later one (CheckPassword). Its tables are made by the
     /// creation script (DB/Resource.resx, "create"); nothing here creates or alters them. One
     /// shared context serves the whole console; callers lock DbLock around its use.
     /// </summary>
@@ -80,7 +82,7 @@ namespace DLPConsoleWPF.Core
         }
 
         /// <summary>
-        /// Must be set before Instance is first used; an empty password opens the file unencrypted.
+        /// Must be set before Instance is first used.
         /// </summary>
         public static string Password { get; set; }
 
@@ -160,9 +162,58 @@ namespace DLPConsoleWPF.Core
                 ForeignKeys = true,
                 BinaryGUID = true
             };
-            if (!string.IsNullOrEmpty(Password))
-                builder.Password = Password;
-            return new SQLiteConnection(builder.ConnectionString);
+            var connection = new SQLiteConnection(builder.ConnectionString);
+            connection.StateChange += CheckPassword;
+            return connection;
+        }
+
+        /// <summary>
+        /// The served System.Data.SQLite encrypts a file only with the vendor's licensed encryption
+        /// extension, which the product does not have, so the file is not encrypted: the password
+        /// set at the first start is kept as a salted hash (DbPassword) and each opening checks it.
+        /// The first opening after the creation script stores it; a wrong one is refused.
+        /// </summary>
+        private static string _checkedPassword;
+
+        private static void CheckPassword(object sender, StateChangeEventArgs e)
+        {
+            var connection = (SQLiteConnection)sender;
+            if (e.CurrentState != ConnectionState.Open || Password == null || Password == _checkedPassword)
+                return;
+            using (var exists = new SQLiteCommand("SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = 'DbPassword'", connection))
+                if ((long)exists.ExecuteScalar() == 0)
+                    return;
+            using (var read = new SQLiteCommand("SELECT Salt, Hash FROM DbPassword", connection))
+            using (var reader = read.ExecuteReader())
+            {
+                if (reader.Read())
+                {
+                    if (HashPassword((byte[])reader["Salt"]).SequenceEqual((byte[])reader["Hash"]))
+                    {
+                        _checkedPassword = Password;
+                        return;
+                    }
+                    reader.Close();
+                    connection.Close();
+                    throw new UnauthorizedAccessException("Incorrect database password");
+                }
+            }
+            var salt = new byte[16];
+            using (var random = RandomNumberGenerator.Create())
+                random.GetBytes(salt);
+            using (var write = new SQLiteCommand("INSERT INTO DbPassword (Salt, Hash) VALUES (@salt, @hash)", connection))
+            {
+                write.Parameters.AddWithValue("@salt", salt);
+                write.Parameters.AddWithValue("@hash", HashPassword(salt));
+                write.ExecuteNonQuery();
+            }
+            _checkedPassword = Password;
+        }
+
+        private static byte[] HashPassword(byte[] salt)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(Password, salt, 10000, HashAlgorithmName.SHA256))
+                return pbkdf2.GetBytes(32);
         }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
