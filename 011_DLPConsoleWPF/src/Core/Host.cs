@@ -473,10 +473,8 @@ namespace DLPConsoleWPF.Core
                 }
             };
 
-            // The scan is started before the dialog is created. The finish callback uses the
-            // dialog field, so it depends on the scan finishing after that field is assigned.
-            _scanner.InvestigateSingleServer(hostItem.GetUser(), hostItem.GetPassword(), hostItem.Name);
-
+            // The dialog is created before the scan starts: the finish callback closes it through
+            // the field.
             _refreshSharesForSelectedHostDialog = new MessageDialog
             {
                 MinWidth = 300,
@@ -491,6 +489,7 @@ namespace DLPConsoleWPF.Core
             };
             // Scales the spinner to three times its size without changing its layout size.
             _refreshSharesForSelectedHostDialog.ContentControl.RenderTransform = new ScaleTransform(3, 3);
+            _scanner.InvestigateSingleServer(hostItem.GetUser(), hostItem.GetPassword(), hostItem.Name);
             _refreshSharesForSelectedHostDialog.ShowDialog();
         }
     }

@@ -453,5 +453,14 @@ namespace DLPConsoleWPF.Dialogs
 
     }
 
-    
+    public partial class ImportHostsFromIPRangeDialog
+    {
+        public ImportHostsFromIPRangeDialog()
+        {
+            InitializeComponent();
+            DataContext = ViewModel = new ImportHostsFromIPRangeDialogViewModel();
+        }
+
+        public ImportHostsFromIPRangeDialogViewModel ViewModel { get; private set; }
+    }
 }

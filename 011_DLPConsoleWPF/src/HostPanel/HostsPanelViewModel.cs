@@ -131,6 +131,14 @@ namespace DLPConsoleWPF.HostPanel
                     {
                         model.Name = GetAvailableHostGroupName();
                     }
+                    // The name was edited on the entity itself; store it.
+                    if (model.Name != oldName)
+                    {
+                        lock (DLPDbContext.Instance.DbLock)
+                        {
+                            DLPDbContext.Instance.SaveChanges();
+                        }
+                    }
             }
             oldName = string.Empty;
         }

@@ -194,10 +194,8 @@ namespace DLPConsoleWPF.Screens.HostProfile
 		
 		void OnShareCompleted(Share sh, bool completed)
 		{
-			lock (DLPDbContext.Instance.DbLock)
-			{
-				DLPDbContext.Instance.SaveChanges();
-			}
+			// SaveProfile writes the profile into SerializedProfile and saves under DbLock.
+			sh.SaveProfile();
 		}
 
 		void OnRefreshShares()
@@ -256,8 +254,6 @@ namespace DLPConsoleWPF.Screens.HostProfile
 				};
                 shares.Add(dShare);        
 			};
-            _scanner.InvestigateSingleServer(_currentHost.GetUser(), _currentHost.GetPassword(), _currentHost.Name);
-    
 			_dialog = new MessageDialog()
 			{
 				Title = "Refreshing shares...",
@@ -275,6 +271,8 @@ namespace DLPConsoleWPF.Screens.HostProfile
 			_dialog.ContentControl.RenderTransform
 				= new System.Windows.Media.ScaleTransform(3.0, 3.0);
 
+			// The scan starts once the dialog exists, which OnServerFinished closes.
+            _scanner.InvestigateSingleServer(_currentHost.GetUser(), _currentHost.GetPassword(), _currentHost.Name);
 			// ShowDialog blocks until the dialog is closed by OnServerFinished or by Cancel.
 			_dialog.ShowDialog();
 		}
