@@ -4,6 +4,7 @@ using DLPConsoleWPF.Core;
 using DLPConsoleWPF.Core.Scanning;
 using DLPConsoleWPF.Dialogs;
 using DLPConsoleWPF.HostPanel;
+using HostViewModel = DLPConsoleWPF.HostPanel.HostViewModel;
 using DLPConsoleWPF.ScansPanel;
 using NLog;
 using System;

@@ -6,7 +6,7 @@ namespace DLPConsoleWPF.Common
     /// Routed commands shared across views. The name and owner type identify each one, and handlers
     /// attach through CommandBindings.
     /// </summary>
-    public class Commands
+    public partial class Commands
     {
         public static RoutedCommand Navigate = new RoutedCommand("Navigate", typeof(Commands));
 
