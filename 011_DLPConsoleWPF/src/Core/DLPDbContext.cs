@@ -53,9 +53,9 @@ namespace DLPConsoleWPF.Core
     public class DLPDbContext : DbContext
     {
         /// <summary>
-        /// How SaveChanges treats edited patterns (criteria): saved with everything else
-        /// (chmSave), held back while the settings dialog is open (chmPending), or undone
-        /// (chmRollback, after which the mode returns to chmSave).
+        /// How SaveChanges treats edited patterns (criteria), with their removal from scans: saved
+        /// with everything else (chmSave), held back while the settings dialog is open
+        /// (chmPending), or undone (chmRollback, after which the mode returns to chmSave).
         /// </summary>
         public enum CriteriaHandlingModes
         {
@@ -270,7 +270,9 @@ namespace DLPConsoleWPF.Core
         /// </summary>
         public override int SaveChanges()
         {
-            var edited = ChangeTracker.Entries<PatternDefinition>()
+            // Patterns, and their removal from scans (DLPPatternsModel.Remove).
+            var edited = ChangeTracker.Entries()
+                .Where(e => e.Entity is PatternDefinition || (e.Entity is ScanPattern && e.State == EntityState.Deleted))
                 .Where(e => e.State != EntityState.Unchanged && e.State != EntityState.Detached)
                 .ToList();
             if (CriteriaHandlingMode == CriteriaHandlingModes.chmPending && edited.Count > 0)

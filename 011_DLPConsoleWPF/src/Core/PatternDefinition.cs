@@ -169,10 +169,13 @@ namespace DLPConsoleWPF.Core
         /// <summary>
         /// ChildrenIds holds ';'-separated Guids. Empty segments are skipped, ids not present in
         /// patterns are ignored and duplicates are added once. A malformed entry makes the Guid
-        /// constructor throw.
+        /// constructor throw. The children are rebuilt from ChildrenIds alone, so a reload after a
+        /// rolled-back edit drops children added in it.
         /// </summary>
         public void RestoreChildren(List<PatternDefinition> patterns)
         {
+            if (_children != null)
+                _children.Clear();
             if (ChildrenIds != null)
             {
                 string[] strGuids = ChildrenIds.Split(';');

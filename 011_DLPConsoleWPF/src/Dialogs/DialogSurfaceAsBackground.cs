@@ -9,44 +9,12 @@ namespace DLPConsoleWPF.Dialogs
     using System.Windows.Input;
     using System.Windows.Markup;
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public class DialogSurfaceAsBackground : UserControl, IComponentConnector
+    public partial class DialogSurfaceAsBackground : UserControl
     {
-        internal Label HeaderBox;
-        internal ContentControl ContentControl;
-        private bool _contentLoaded;
         public DialogSurfaceAsBackground()
         {
             this.InitializeComponent();
             this.HeaderBox.DataContext = this;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri(@"/RaldeNex;component/dialogs/dialogsurfaceasbackground.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.HeaderBox = (Label) target;
-                    this.HeaderBox.MouseDown += new MouseButtonEventHandler(this.HeaderBox_MouseDown);
-                    return;
-
-                case 2:
-                    this.ContentControl = (ContentControl) target;
-                    return;
-            }
-            this._contentLoaded = true;
         }
 
         private void HeaderBox_MouseDown(object sender, MouseButtonEventArgs e)

@@ -6,7 +6,7 @@ namespace DLPConsoleWPF.Dialogs
     using System.ComponentModel;
     using System.Configuration;
     using System.Data;
-    using System.Data.Objects;
+    using System.Data.Entity.Core.Objects;
     using System.Diagnostics;
     using System.Linq;
     using System.Windows;
@@ -24,29 +24,13 @@ namespace DLPConsoleWPF.Dialogs
     using DLPConsoleWPF.Screens.LicensingSettings;
     using DLPConsoleWPF.Properties;
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public class GlobalSettings : Window, IComponentConnector
+    public partial class GlobalSettings : Window
     {
         private bool settingChanged;
         private int _pageToShow;
         private Cursor cursorStore;
         private double lastHeight;
         private double lastWidth;
-        internal Border mainBorder;
-        internal Grid LayoutRoot;
-        internal Grid ContentPanel;
-        internal ListBox Menu;
-        internal TabControl contentTabControl;
-        internal NetworkCredentialsPanel CredentialsSettings;
-        internal TabItem CriteriaTab;
-        internal CriteriaSettingsPanel CriteriaSettings;
-        internal FileTypesSettingsPanel ScanDefaultsSettings;
-        internal OptionsSettingsPanel OptionsSettings;
-        internal NetworkPortsPanel networkPorts;
-        internal AccessCheckOptions accessCheckOptions;
-        internal DatabaseSettingsPanel DatabaseSettings;
-        internal LicensingSettingsPanel LicensingSettings;
-        private bool _contentLoaded;
 
         public GlobalSettings()
         {
@@ -140,23 +124,6 @@ namespace DLPConsoleWPF.Dialogs
         private void GlobalSettings_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             this.UpdateValidationPopupPosition();
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri(@"/RaldeNex;component/dialogs/globalsettings.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate _CreateDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
         }
 
         private void LoadGeometry()
@@ -283,7 +250,7 @@ namespace DLPConsoleWPF.Dialogs
         {
             bool? nullable = false;
             DLPDbContext.ObjectContextAdapter.ObjectContext.DetectChanges();
-            if(DLPDbContext.ObjectContextAdapter.ObjectContext.ObjectStateManager.GetObjectStateEntries(EntityState.Modified).FirstOrDefault(x => x.Entity is PatternDefinition) !=null)
+            if(DLPDbContext.ObjectContextAdapter.ObjectContext.ObjectStateManager.GetObjectStateEntries(System.Data.Entity.EntityState.Modified).FirstOrDefault(x => x.Entity is PatternDefinition) !=null)
                 this.SettingChanged = true;
             if (this.SettingChanged)
             {
@@ -359,92 +326,6 @@ namespace DLPConsoleWPF.Dialogs
             Settings.Default.SettingChanging += new SettingChangingEventHandler(this.Default_SettingChanging);
             DLPDbContext.ObjectContextAdapter.ObjectContext.DetectChanges();
             DLPDbContext.ObjectContextAdapter.ObjectContext.ObjectStateManager.ObjectStateManagerChanged += new CollectionChangeEventHandler(this.ObjectStateManager_ObjectStateManagerChanged);
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            int num = connectionId;
-            switch (num)
-            {
-                case 1:
-                    ((GlobalSettings) target).Closing += new CancelEventHandler(this.Window_Closing);
-                    ((GlobalSettings) target).Loaded += new RoutedEventHandler(this.WindowLoaded);
-                    return;
-
-                case 2:
-                    this.mainBorder = (Border) target;
-                    this.mainBorder.MouseLeftButtonDown += new MouseButtonEventHandler(this.BorderMouseDown);
-                    this.mainBorder.MouseUp += new MouseButtonEventHandler(this.mainBorder_MouseUp);
-                    this.mainBorder.MouseMove += new MouseEventHandler(this.mainBorder_MouseMove);
-                    return;
-
-                case 3:
-                    this.LayoutRoot = (Grid) target;
-                    return;
-
-                case 4:
-                    ((Button) target).Click += new RoutedEventHandler(this.OnCloseButton);
-                    return;
-
-                case 5:
-                    this.ContentPanel = (Grid) target;
-                    return;
-
-                case 6:
-                    this.Menu = (ListBox) target;
-                    this.Menu.SelectionChanged += new SelectionChangedEventHandler(this.Menu_SelectionChanged);
-                    return;
-
-                case 7:
-                    this.contentTabControl = (TabControl) target;
-                    return;
-
-                case 8:
-                    this.CredentialsSettings = (NetworkCredentialsPanel) target;
-                    return;
-
-                case 9:
-                    this.CriteriaTab = (TabItem) target;
-                    return;
-
-                case 10:
-                    this.CriteriaSettings = (CriteriaSettingsPanel) target;
-                    return;
-
-                case 11:
-                    this.ScanDefaultsSettings = (FileTypesSettingsPanel) target;
-                    return;
-
-                case 12:
-                    this.OptionsSettings = (OptionsSettingsPanel) target;
-                    return;
-
-                case 13:
-                    this.networkPorts = (NetworkPortsPanel) target;
-                    return;
-
-                case 14:
-                    this.accessCheckOptions = (AccessCheckOptions) target;
-                    return;
-
-                case 15:
-                    this.DatabaseSettings = (DatabaseSettingsPanel) target;
-                    return;
-
-                case 0x10:
-                    this.LicensingSettings = (LicensingSettingsPanel) target;
-                    return;
-
-                case 0x11:
-                    ((Button) target).Click += new RoutedEventHandler(this.OkClick);
-                    return;
-
-                case 0x12:
-                    ((Button) target).Click += new RoutedEventHandler(this.OnCancel);
-                    return;
-            }
-            this._contentLoaded = true;
         }
 
         public bool IsCurrentPatternInUse

@@ -13,14 +13,11 @@ namespace DLPConsoleWPF.Dialogs
     using System.Windows.Input;
     using System.Windows.Markup;
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public class SelectDatabaseEngineDialog : Window, IComponentConnector
+    public partial class SelectDatabaseEngineDialog : Window
     {
         private ListBox serversList;
         private Spinner waitSpinner;
         private string _value;
-        internal SelectDatabaseEngineDialog Window;
-        private bool _contentLoaded;
 
         public SelectDatabaseEngineDialog()
         {
@@ -66,23 +63,6 @@ namespace DLPConsoleWPF.Dialogs
             }), new object[] { serversList });
         }
 
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri(@"/RaldeNex;component/dialogs/selectdatabaseenginedialog.xaml", UriKind.Relative);
-               Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate _CreateDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
         private void SelectDatabaseEngineDialog_Loaded(object sender, RoutedEventArgs e)
         {
         }
@@ -92,32 +72,6 @@ namespace DLPConsoleWPF.Dialogs
             this.serversList = sender as ListBox;
             this.serversList.MouseDoubleClick += new MouseButtonEventHandler(this.serversList_MouseDoubleClick);
             Task.Factory.StartNew(new Action(this.FillList));
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            int num = connectionId;
-            switch (num)
-            {
-                case 1:
-                    this.Window = (SelectDatabaseEngineDialog) target;
-                    this.Window.MouseDown += new MouseButtonEventHandler(this.Window_MouseDown);
-                    return;
-
-                case 2:
-                    ((ListBox) target).Loaded += new RoutedEventHandler(this.ServersList_Loaded);
-                    return;
-
-                case 3:
-                    ((Button) target).Click += new RoutedEventHandler(this.ButtonCancel_Click);
-                    return;
-
-                case 4:
-                    ((Button) target).Click += new RoutedEventHandler(this.ButtonOk_Click);
-                    return;
-            }
-            this._contentLoaded = true;
         }
 
         private void serversList_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -109,6 +109,17 @@ namespace DLPConsoleWPF.Screens
             InitializeComponent();
         }
 
+        // A PasswordBox can't be bound: the box shows the stored password and hands each change on.
+        private void TboxPassword_Loaded(object sender, RoutedEventArgs e)
+        {
+            TboxPassword.Password = databaseSettings.Password;
+        }
+
+        private void TboxPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            databaseSettings.Password = TboxPassword.Password;
+        }
+
         /// <summary>
         /// Tests the connection by opening and closing it once. A null security mode counts as
         /// integrated, and null server, login or password values become empty strings. Any

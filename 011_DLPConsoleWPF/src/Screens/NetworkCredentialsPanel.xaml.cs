@@ -19,5 +19,16 @@ namespace DLPConsoleWPF.Screens
             else if (sender is PasswordBox)
                 (sender as PasswordBox).SelectAll();
         }
+
+        // A PasswordBox can't be bound: the box shows the stored password and hands each change on.
+        private void TboxPassword_Loaded(object sender, RoutedEventArgs e)
+        {
+            TboxPassword.Password = defaultCredentials.Password;
+        }
+
+        private void TboxPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            defaultCredentials.Password = TboxPassword.Password;
+        }
 	}
 }

@@ -9,40 +9,7 @@ namespace DLPConsoleWPF.Screens {
     /// <summary>
     /// NetworkPortsPanel
     /// </summary>
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    public partial class NetworkPortsPanel : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
-        
-        #line 6 "..\..\..\screens\advancedsettings\NetworkPortsPanel.xaml"
-        internal DLPConsoleWPF.Screens.PortsSettingsModel portsSettings;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 38 "..\..\..\screens\advancedsettings\NetworkPortsPanel.xaml"
-        /// <summary>
-        /// Row 0 of this grid holds the active-scan notice.
-        /// </summary>
-        internal System.Windows.Controls.Grid MainPanel;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 57 "..\..\..\screens\advancedsettings\NetworkPortsPanel.xaml"
-        internal System.Windows.Controls.TextBox AppletBox;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 60 "..\..\..\screens\advancedsettings\NetworkPortsPanel.xaml"
-        internal System.Windows.Controls.TextBox NetworkBox;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
+    public partial class NetworkPortsPanel : System.Windows.Controls.UserControl {
         
         /// <summary>
         /// NetworkPortsPanel
@@ -117,49 +84,6 @@ namespace DLPConsoleWPF.Screens {
                     }
                 }
             }
-        }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/StealthSEEK;component/screens/advancedsettings/networkportspanel." +
-                    "xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\screens\advancedsettings\NetworkPortsPanel.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.portsSettings = ((DLPConsoleWPF.Screens.PortsSettingsModel)(target));
-            return;
-            case 2:
-            this.MainPanel = ((System.Windows.Controls.Grid)(target));
-            return;
-            case 3:
-            this.AppletBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 4:
-            this.NetworkBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            }
-            // An unknown connection id marks the content as loaded so that InitializeComponent
-            // will not load it again.
-            this._contentLoaded = true;
         }
     }
 }

@@ -126,21 +126,21 @@ namespace DLPConsoleWPF.Screens.CriteriaSettings {
             get {
                 if (_patternDefinition.IsSystem) {
                     switch (_patternDefinition.Type) {
-                        case (long)PatternType.Summary:
+                        case (long)PatternDefinition.PatternType.Summary:
                             return "/Resources/CriteriaIcons/std_sum.png";
-                        case (long)PatternType.Regex:
+                        case (long)PatternDefinition.PatternType.Regex:
                             return "/Resources/CriteriaIcons/std_reg.png";
-                        case (long)PatternType.Keywords:
+                        case (long)PatternDefinition.PatternType.Keywords:
                             return "/Resources/CriteriaIcons/std_key.png";
                     }
                 }
                 else {
                     switch (_patternDefinition.Type) {
-                        case (long)PatternType.Summary:
+                        case (long)PatternDefinition.PatternType.Summary:
                             return "/Resources/CriteriaIcons/usr_sum.png";
-                        case (long)PatternType.Regex:
+                        case (long)PatternDefinition.PatternType.Regex:
                             return "/Resources/CriteriaIcons/usr_reg.png";
-                        case (long)PatternType.Keywords:
+                        case (long)PatternDefinition.PatternType.Keywords:
                             return "/Resources/CriteriaIcons/usr_key.png";
                     }
                 }
