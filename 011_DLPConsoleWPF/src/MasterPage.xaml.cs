@@ -742,12 +742,15 @@ namespace DLPConsoleWPF {
                 }
             } else {
                 DLPDbContext.Instance.CriteriaHandlingMode = DLPDbContext.CriteriaHandlingModes.chmRollback;
-                // After a rollback the patterns are reloaded, so the model drops any edits made in
-                // the cancelled dialog.
+                // SaveChanges applies the rollback; the patterns are reloaded after it, so the model
+                // drops any edits made in the cancelled dialog.
+                lock( DLPDbContext.Instance.DbLock ) {
+                    DLPDbContext.Instance.SaveChanges();
+                }
                 DLPPatternsModel.Instance.Reload();
             }
 
-            // Saves in both outcomes, so a rollback or commit mode set above is applied here.
+            // Saves in both outcomes, so the commit mode set above is applied here.
             lock( DLPDbContext.Instance.DbLock ) {
                 DLPDbContext.Instance.SaveChanges();
             }
