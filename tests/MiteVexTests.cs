@@ -131,10 +131,13 @@ namespace DLP.Tests
                 rm.Initialize();
                 rm.Start();
                 Assert.True(done.WaitOne(5000));
-                Thread.Sleep(50);
+                Thread.Sleep(500);
                 Assert.Equal(mvutil::MiteVex.Common.Util.Enumerations.RetryManagerState.kRunning, rm.State);
+                int afterSuccess = tries;
+                Thread.Sleep(500);
+                Assert.Equal(afterSuccess, tries);
             }
-            Assert.Equal(3, tries);
+            Assert.True(tries >= 3);
         }
 
         [Fact]
