@@ -9,6 +9,11 @@ using System.Windows.Media;
 
 namespace DLPConsoleWPF.Controls
 {
+    /// <summary>
+    /// Tells the new hit threshold once the user has picked it.
+    /// </summary>
+    public delegate void OnHitFilterSliderValueChanged(int value);
+
     public partial class HitFilterSlider : UserControl
     {
         /// <summary>

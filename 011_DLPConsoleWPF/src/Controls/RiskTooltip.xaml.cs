@@ -7,6 +7,15 @@ using System.Windows.Media;
 
 namespace DLPConsoleWPF.Controls
 {
+    /// <summary>
+    /// The risk an icon shows: the share's own risk or its access risk.
+    /// </summary>
+    public enum RiskType
+    {
+        ShareRisk,
+        AccessRisk
+    }
+
     public partial class RiskTooltip : ToolTip
     {
         /// <summary>

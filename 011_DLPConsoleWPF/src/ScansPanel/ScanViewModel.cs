@@ -30,6 +30,8 @@ namespace DLPConsoleWPF.ScansPanel
         {
             _scan = scan;
             _scan.ScanStateChanged += ScanStateChanged;
+            // The list shows the scan's targets (Scan.Targets), replaced when they are repopulated.
+            _scan.OnTargetsChanged += () => NotifyPropertyChanged("Scan");
             EditName = _scan.Name;
             // Any host changing state can change the Offline or AccessDeny lists, so both the
             // state left and the state entered raise a notification. A move from Offline to

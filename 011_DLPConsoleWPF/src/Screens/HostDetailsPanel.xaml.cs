@@ -19,7 +19,7 @@ namespace DLPConsoleWPF.Screens
         {
             public Scan Scan { get; set; }
             public string UncPath { get; set; }
-            public ScanStatus Status { get; set; }
+            public DLPCommon.ScanStatus Status { get; set; }
             public Errors Error { get; set; }
             /// <summary>Hits of all patterns in the target's results of the scan's last run; null without them.</summary>
             public long? Hits { get; set; }
@@ -81,7 +81,7 @@ namespace DLPConsoleWPF.Screens
                         .Where(t => t.HostId == host.Id)
                         .ToList()
                         .Where(t => share == null || t.ShareId == share.Id)
-                        .Select(t => new TargetRow { Scan = t.Scan, UncPath = t.UncPath, Status = (ScanStatus)t.LastStatus, Error = (Errors)t.LastError, Hits = LastRunHits(t) })
+                        .Select(t => new TargetRow { Scan = t.Scan, UncPath = t.UncPath, Status = (DLPCommon.ScanStatus)t.LastStatus, Error = (Errors)t.LastError, Hits = LastRunHits(t) })
                         .OrderBy(r => r.Scan != null ? r.Scan.Name : "")
                         .ToList();
                 }

@@ -73,7 +73,7 @@ namespace DLPConsoleWPF.Screens
 				{
 					// A finished scan counts as stopped by the user if any one target was
 					// interrupted.
-					if (SelectedScan.Targets.Any(x => x.Progress.Status == DLPCommon.ScanStatus.Interrupted))
+					if (SelectedScan.Targets.Any(x => x.Progress != null && x.Progress.Status == DLPCommon.ScanStatus.Interrupted))
 						this.ScanStatusLabel.CurrentState = DLPConsoleWPF.Controls.ScanState.StoppedByUser;
 					else
 					this.ScanStatusLabel.CurrentState = DLPConsoleWPF.Controls.ScanState.Finished;

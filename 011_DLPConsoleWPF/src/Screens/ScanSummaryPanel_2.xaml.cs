@@ -58,6 +58,14 @@ namespace DLPConsoleWPF.Screens
             this.IsVisibleChanged += ScanSummaryPanel_2_IsVisibleChanged;
         }
 
+        /// <summary>
+        /// The view model declared among the resources (a resource gets no field of its own).
+        /// </summary>
+        private ScanSummaryViewModel_2 ViewModel
+        {
+            get { return (ScanSummaryViewModel_2)Resources["ViewModel"]; }
+        }
+
         public Scan SelectedScan
         {
             get { return (Scan)GetValue(SelectedScanProperty); }

@@ -37,6 +37,12 @@ namespace DLPConsoleWPF.Screens.ScanStatus
                 }
 
                 _currentScan = value;
+                if (_currentScan == null)
+                {
+                    _targets = null;
+                    NotifyPropertyChanged("Targets");
+                    return;
+                }
 
                 _currentScan.OnTargetDone += new Scan.OnTargetDoneHandler(_currentScan_OnTargetDone);
                 _currentScan.OnTargetsChanged += _currentScan_OnTargetsChanged;

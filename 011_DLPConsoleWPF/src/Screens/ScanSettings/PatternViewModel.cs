@@ -1,0 +1,78 @@
+using System.ComponentModel;
+using System.Linq;
+using DLPConsoleWPF.Core;
+
+namespace DLPConsoleWPF.Screens.ScanSettings
+{
+    /// <summary>
+    /// A pattern row of the scan settings: checked when the attached scan has the pattern
+    /// (Scan.Patterns); checking it by the user adds or removes it there and stores the scan.
+    /// SetCheckedState only shows a state.
+    /// </summary>
+    public class PatternViewModel : INotifyPropertyChanged
+    {
+        private Scan _scan;
+        private bool _isChecked;
+
+        public PatternViewModel(PatternDefinition pattern)
+        {
+            Pattern = pattern;
+        }
+
+        public PatternDefinition Pattern { get; private set; }
+
+        public string Name
+        {
+            get { return Pattern.Name; }
+        }
+
+        public string Image
+        {
+            get
+            {
+                string kind = Pattern.Type == PatternDefinition.PatternType.Summary ? "_sum"
+                            : Pattern.Type == PatternDefinition.PatternType.Keywords ? "_key" : "_reg";
+                return "/Resources/CriteriaIcons/" + (Pattern.IsSystem ? "std" : "usr") + kind + ".png";
+            }
+        }
+
+        public void Attach(Scan scan)
+        {
+            _scan = scan;
+            SetCheckedState(scan != null && scan.Patterns.Any(p => p.PatternId == Pattern.Id));
+        }
+
+        public void SetCheckedState(bool isChecked)
+        {
+            _isChecked = isChecked;
+            NotifyPropertyChanged("IsChecked");
+        }
+
+        public bool IsChecked
+        {
+            get { return _isChecked; }
+            set
+            {
+                SetCheckedState(value);
+                if (_scan == null)
+                    return;
+                var selected = _scan.Patterns.FirstOrDefault(p => p.PatternId == Pattern.Id);
+                if (value && selected == null)
+                    _scan.Patterns.Add(new ScanPattern(_scan, Pattern));
+                else if (!value && selected != null)
+                    _scan.Patterns.Remove(selected);
+                else
+                    return;
+                DLPScansModel.Instance.UpdateScan(_scan);
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void NotifyPropertyChanged(string info)
+        {
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(info));
+        }
+    }
+}
