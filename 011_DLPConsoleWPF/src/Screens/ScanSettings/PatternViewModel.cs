@@ -5,9 +5,9 @@ using DLPConsoleWPF.Core;
 namespace DLPConsoleWPF.Screens.ScanSettings
 {
     /// <summary>
-    /// A pattern row of the scan settings: checked when the attached scan has the pattern
-    /// (Scan.Patterns); checking it by the user adds or removes it there and stores the scan.
-    /// SetCheckedState only shows a state.
+    /// A pattern row of the scan settings: with a scan attached it is checked exactly when the scan
+    /// has the pattern (Scan.Patterns), and checking it adds or removes it there and stores the
+    /// scan; without one (a default selection) it keeps the state it is given.
     /// </summary>
     public class PatternViewModel : INotifyPropertyChanged
     {
@@ -39,7 +39,7 @@ namespace DLPConsoleWPF.Screens.ScanSettings
         public void Attach(Scan scan)
         {
             _scan = scan;
-            SetCheckedState(scan != null && scan.Patterns.Any(p => p.PatternId == Pattern.Id));
+            NotifyPropertyChanged("IsChecked");
         }
 
         public void SetCheckedState(bool isChecked)
@@ -50,7 +50,7 @@ namespace DLPConsoleWPF.Screens.ScanSettings
 
         public bool IsChecked
         {
-            get { return _isChecked; }
+            get { return _scan != null ? _scan.Patterns.Any(p => p.PatternId == Pattern.Id) : _isChecked; }
             set
             {
                 SetCheckedState(value);
