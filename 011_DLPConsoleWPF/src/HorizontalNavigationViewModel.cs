@@ -59,16 +59,15 @@ namespace DLPConsoleWPF
             get { return _selectedMenuItem; }
             set
             {
-                if (_selectedMenuItem == value)
+                // The page bar's list writes null back while it switches from one context to
+                // another: each context keeps its page.
+                if (_selectedMenuItem == value || value == null)
                     return;
                 _selectedMenuItem = value;
                 NotifyPropertyChanged("SelectedMenuItem");
-                if (_selectedMenuItem != null)
-                {
-                    DoUpdateHelpText();
-                    if (_selectedMenuItem.Action != null)
-                        _selectedMenuItem.Action();
-                }
+                DoUpdateHelpText();
+                if (_selectedMenuItem.Action != null)
+                    _selectedMenuItem.Action();
             }
         }
 
