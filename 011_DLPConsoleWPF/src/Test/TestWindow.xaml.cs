@@ -10,6 +10,8 @@ namespace DLPConsoleWPF.Test
         public TestWindow()
         {
             InitializeComponent();
+            // Main showed the splash before it opened this window instead of the main one.
+            Loaded += (sender, e) => Splash.Global.CloseSplash();
         }
     }
 }
