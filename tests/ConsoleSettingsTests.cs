@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DLPConsoleWPF.Core;
+using DLPConsoleWPF.Screens.ScanSettings;
 using Xunit;
 using ScannerDefinition = DLPCommon.PatternDefinition;
 
@@ -53,6 +54,37 @@ namespace DLP.Tests
             {
                 files.ForEach(File.Delete);
                 type.GetMethod("CancelChanges").Invoke(config, null);
+            }
+        }
+
+        /// <summary>
+        /// The scan defaults page's criteria tree (no scan attached): the checks it is given, of
+        /// user and system criteria, outlive the rebuilds its two lists make on each read.
+        /// </summary>
+        [Fact]
+        public void DefaultCriteriaSelectionSurvivesTheTreesRebuilds()
+        {
+            var model = DLPPatternsModel.Instance;
+            var mine = new[] { new PatternDefinition(PatternDefinition.Types.Regexp, "m1"), new PatternDefinition(PatternDefinition.Types.Keyword, "m2") };
+            var system = new[] { new PatternDefinition(PatternDefinition.Types.Regexp, "s1", true), new PatternDefinition(PatternDefinition.Types.Regexp, "s2", true) };
+            model.CustomPatterns.AddRange(mine);
+            model.SystemPatterns.AddRange(system);
+            try
+            {
+                var tree = new ScanSettingsPatternsViewModel();
+                Assert.NotNull(tree.MyCriteria);
+                Assert.NotNull(tree.SystemCriteria);
+                tree.SelectByGuids(new List<Guid> { mine[1].Id, system[0].Id });
+
+                // What the view's bindings read, in their order, each time it is shown.
+                Assert.NotNull(tree.MyCriteria);
+                Assert.NotNull(tree.SystemCriteria);
+                Assert.Equal(new[] { mine[1].Id, system[0].Id }, tree.GetSelectedPatterns());
+            }
+            finally
+            {
+                model.CustomPatterns.RemoveAll(p => mine.Contains(p));
+                model.SystemPatterns.RemoveAll(p => system.Contains(p));
             }
         }
 

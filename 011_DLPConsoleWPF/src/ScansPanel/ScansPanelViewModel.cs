@@ -79,6 +79,11 @@ namespace DLPConsoleWPF.ScansPanel
         public ScanViewModel NewScan(string name)
         {
             var scan = new Scan { Name = name };
+            // The criteria the settings' scan defaults page checks for new scans.
+            var defaults = Properties.Settings.Default.PatternDefaultSelectionCollection;
+            foreach (var pattern in DLPPatternsModel.Instance.CustomPatterns.Concat(DLPPatternsModel.Instance.SystemPatterns))
+                if (defaults != null && defaults.Contains(pattern.Id.ToString()))
+                    scan.Patterns.Add(new ScanPattern(scan, pattern));
             return Add(scan);
         }
 

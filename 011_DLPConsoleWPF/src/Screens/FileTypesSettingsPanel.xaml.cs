@@ -60,7 +60,9 @@ namespace DLPConsoleWPF.Screens
 
         public void BeginLoad()
         {
-            defaultCriteriaTree.ViewModel.SelectByGuids(SelectedPatterns);
+            // Reading the two lists builds their rows, which SelectByGuids then checks.
+            if (defaultCriteriaTree.ViewModel.MyCriteria != null && defaultCriteriaTree.ViewModel.SystemCriteria != null)
+                defaultCriteriaTree.ViewModel.SelectByGuids(SelectedPatterns);
         }
 
         private void defaultCriteriaTree_LostFocus(object sender, RoutedEventArgs e)

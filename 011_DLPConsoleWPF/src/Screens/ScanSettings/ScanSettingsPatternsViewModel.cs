@@ -77,11 +77,8 @@ namespace DLPConsoleWPF.Screens.ScanSettings
 
                 if (_myCriteria.Count > 0)
                 {
-                    var selected = new List<Guid>();
-                    foreach (var pat in _myCriteria.First().Children.Where(x => x.IsChecked == true && x.Pattern.IsOnlyForUseInSummaries == false))
-                    {
-                        selected.Add(pat.Pattern.Id);
-                    }
+                    // The checked ids of both lists: SelectByGuids below sets the rows of both.
+                    var selected = GetSelectedPatterns();
 
                     _myCriteria.First().Children.Clear();
 
@@ -96,8 +93,6 @@ namespace DLPConsoleWPF.Screens.ScanSettings
                         }
                     }
 
-                    // SelectByGuids covers both lists, so every system row is also set unchecked
-                    // here, because only custom ids were collected.
                     SelectByGuids(selected);
                 }
                 return _myCriteria;
@@ -116,11 +111,8 @@ namespace DLPConsoleWPF.Screens.ScanSettings
 
                 if (_systemCriteria.Count > 0 && NeedsToUpdate(_systemCriteria.First().Children, patterns))
                 {
-                    var selected = new List<Guid>();
-                    foreach (var pat in _systemCriteria.First().Children.Where(x => x.IsChecked == true && x.Pattern.IsOnlyForUseInSummaries == false))
-                    {
-                        selected.Add(pat.Pattern.Id);
-                    }
+                    // The checked ids of both lists: SelectByGuids below sets the rows of both.
+                    var selected = GetSelectedPatterns();
 
                     _systemCriteria.First().Children.Clear();
 
