@@ -1,19 +1,9 @@
 namespace MiteVex.LogSupport
 {
-	using System.Diagnostics;
-
-	using log4net;
-
 	/// <summary>
-	/// Wraps a log4net logger named after the class that creates it.
+	/// The logging helper that GenericQueueBase creates; nothing logs through it, so it holds nothing.
 	/// </summary>
 	public class LogSupport
 	{
-		private readonly ILog log;
-
-		public LogSupport ()
-		{
-			log = LogManager.GetLogger (new StackFrame (1).GetMethod ().DeclaringType);
-		}
 	}
 }
