@@ -13,9 +13,6 @@ namespace MiteVex.Common.Messages {
 		private const string kUtcAttribute = "utc";
 		private DateTime value;
 
-		public Instant() : this(DateTime.UtcNow) {
-		}
-
 		public Instant(DateTime dateTime) {
 			this.value = dateTime.ToUniversalTime();
 		}
