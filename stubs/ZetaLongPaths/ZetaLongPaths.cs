@@ -41,7 +41,6 @@ namespace ZetaLongPaths
         public string Name { get { return _info.Name; } }
         public string Extension { get { return _info.Extension; } }
         public long Length { get { return _info.Length; } }
-        public bool Exists { get { return File.Exists(_info.FullName); } }
         public long GetLength() { return _info.Length; }
         public Native.FileAttributes GetAttributes() { return (Native.FileAttributes)_info.Attributes; }
 
@@ -73,7 +72,6 @@ namespace ZetaLongPaths
 
         public string FullName { get { return _info.FullName; } }
         public string Name { get { return _info.Name; } }
-        public bool Exists { get { return Directory.Exists(_info.FullName); } }
 
         public Native.FileAttributes GetAttributes() { return (Native.FileAttributes)_info.Attributes; }
 
