@@ -20,8 +20,6 @@ namespace CommandLine
         public string ShortName { get; private set; }
         public string LongName { get; private set; }
         public object DefaultValue { get; set; }
-        public bool Required { get; set; }
-        public string HelpText { get; set; }
     }
 
     public class OptionAttribute : BaseOptionAttribute
@@ -44,8 +42,8 @@ namespace CommandLine
     {
         /// <summary>
         /// Sets each option's default, then the values given in args ("-x value", "--name value",
-        /// "--name=value"; a bool option takes no value). False on an unknown option, a missing
-        /// or unconvertible value, or a required option that was not given.
+        /// "--name=value"; a bool option takes no value). False on an unknown option or a missing
+        /// or unconvertible value.
         /// </summary>
         public bool ParseArguments(string[] args, object options)
         {
@@ -59,7 +57,6 @@ namespace CommandLine
                     p.SetValue(options, Convert(a.DefaultValue, p.PropertyType), null);
             }
 
-            var given = new HashSet<PropertyInfo>();
             for (int i = 0; i < args.Length; i++)
             {
                 string arg = args[i], value = null;
@@ -82,7 +79,6 @@ namespace CommandLine
                 }
                 if (prop == null)
                     return false;
-                given.Add(prop);
 
                 try
                 {
@@ -117,16 +113,12 @@ namespace CommandLine
                 catch (OverflowException) { return false; }
             }
 
-            foreach (var f in found)
-                if (f.Value.Required && !given.Contains(f.Key))
-                    return false;
             return true;
         }
 
         private static object Convert(object value, Type type)
         {
             if (type.IsInstanceOfType(value)) return value;
-            if (type.IsEnum) return Enum.Parse(type, value.ToString(), true);
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
     }
