@@ -44,40 +44,14 @@ namespace DLPConsoleWPF
     }
 
     /// <summary>
-    /// The same with a typed parameter.
+    /// The same with a typed parameter, cast from the one WPF passes.
     /// </summary>
-    public class RelayCommand<T> : ICommand
+    public class RelayCommand<T> : RelayCommand
     {
-        private readonly Action<T> _execute;
-        private readonly Predicate<T> _canExecute;
-
-        public RelayCommand(Action<T> execute)
-            : this(execute, null)
-        {
-        }
-
         public RelayCommand(Action<T> execute, Predicate<T> canExecute)
+            : base(execute == null ? null : new Action<object>(p => execute((T)p)),
+                   canExecute == null ? null : new Predicate<object>(p => canExecute((T)p)))
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
-            _execute = execute;
-            _canExecute = canExecute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return _canExecute == null || _canExecute((T)parameter);
-        }
-
-        public void Execute(object parameter)
-        {
-            _execute((T)parameter);
         }
     }
 }
