@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Linq;
 using DLPConsoleWPF.Core;
+using DLPConsoleWPF.Screens.CriteriaSettings;
 
 namespace DLPConsoleWPF.Screens.ScanSettings
 {
@@ -28,12 +29,7 @@ namespace DLPConsoleWPF.Screens.ScanSettings
 
         public string Image
         {
-            get
-            {
-                string kind = Pattern.Type == PatternDefinition.PatternType.Summary ? "_sum"
-                            : Pattern.Type == PatternDefinition.PatternType.Keywords ? "_key" : "_reg";
-                return "/Resources/CriteriaIcons/" + (Pattern.IsSystem ? "std" : "usr") + kind + ".png";
-            }
+            get { return new EditSummaryCriteriaViewModel(Pattern).Image; }
         }
 
         public void Attach(Scan scan)
