@@ -17,7 +17,6 @@ namespace DLPConsoleWPF.Core
         public string Prefix { get; set; }
         public string Match { get; set; }
         public string Suffix { get; set; }
-        public bool CutOff { get; set; }
     }
 
     /// <summary>
@@ -76,7 +75,7 @@ namespace DLPConsoleWPF.Core
             var matches = new List<ScanMatch>();
             using (var connection = Open(dbPath))
             using (var command = new SQLiteCommand(
-                "SELECT s.PatternId, d.Path, f.Name, s.Prefix, s.Match, s.Suffix, s.Flags FROM Secrets s " +
+                "SELECT s.PatternId, d.Path, f.Name, s.Prefix, s.Match, s.Suffix FROM Secrets s " +
                 "JOIN Files f ON f.DomainId = s.DomainId AND f.HostId = s.HostId AND f.ResourceId = s.ResourceId AND f.FileId = s.FileId " +
                 "JOIN Folders d ON d.DomainId = s.DomainId AND d.HostId = s.HostId AND d.ResourceId = s.ResourceId AND d.FolderId = s.FolderId " +
                 "ORDER BY d.Path, f.Name, s.SecretId", connection))
@@ -94,8 +93,7 @@ namespace DLPConsoleWPF.Core
                         Path = folder.Length == 0 ? reader.GetString(2) : folder + "\\" + reader.GetString(2),
                         Prefix = reader.IsDBNull(3) ? "" : reader.GetString(3),
                         Match = reader.IsDBNull(4) ? "" : reader.GetString(4),
-                        Suffix = reader.IsDBNull(5) ? "" : reader.GetString(5),
-                        CutOff = reader.GetInt32(6) == 1
+                        Suffix = reader.IsDBNull(5) ? "" : reader.GetString(5)
                     });
                 }
             }
