@@ -284,7 +284,6 @@ namespace DLPConsoleWPF.Screens.CriteriaSettings
                 invalid = Pattern.NumMatches > KeywordsCount;
             }
             _isDistinctModeSliderValueInvalid = invalid;
-            NotifyPropertyChanged("IsDistinctModeSliderValueInvalid");
             NotifyPropertyChanged("IsDistinctModeSliderValidationErrorShown");
             NotifyPropertyChanged("DistinctModeSliderValidationError");
         }
@@ -296,11 +295,6 @@ namespace DLPConsoleWPF.Screens.CriteriaSettings
                 var comparer = Pattern.IsCaseInsensitive ? StringComparer.CurrentCultureIgnoreCase : StringComparer.CurrentCulture;
                 return (Pattern.Expr ?? "").Split(',').Select(k => k.Trim()).Where(k => k.Length > 0).Distinct(comparer).Count();
             }
-        }
-
-        public bool IsDistinctModeSliderValueInvalid
-        {
-            get { return _isDistinctModeSliderValueInvalid; }
         }
 
         /// <summary>
