@@ -87,9 +87,7 @@ namespace DLPConsoleWPF.Screens
             }
             header.Text = string.Format("{0} - {1:g}{2}", request.Scan.Name, request.History.ScanDateTime,
                 request.ShareName != null ? " - " + request.ShareName : "");
-            var model = DLPPatternsModel.Instance;
-            var names = model.CustomPatterns.Concat(model.SystemPatterns).Concat(model.ExceptionPatterns)
-                             .GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.First().Name);
+            var patterns = ScanSummaryViewModel_2.Patterns();
             try
             {
                 foreach (var target in request.Scan.Targets.Where(t => t.Share != null && (request.ShareName == null || t.Share.UncPath == request.ShareName)))
@@ -99,12 +97,12 @@ namespace DLPConsoleWPF.Screens
                         continue;
                     foreach (var match in ScanResults.ReadMatches(db, request.PatternIds))
                     {
-                        string name;
+                        PatternDefinition pattern;
                         rows.Add(new ScanDetailsRow
                         {
                             Share = target.Share.UncPath,
                             File = match.Path,
-                            Pattern = names.TryGetValue(match.PatternId, out name) ? name : match.PatternId.ToString(),
+                            Pattern = patterns.TryGetValue(match.PatternId, out pattern) ? pattern.Name : match.PatternId.ToString(),
                             Prefix = match.Prefix,
                             Match = match.Match,
                             Suffix = match.Suffix

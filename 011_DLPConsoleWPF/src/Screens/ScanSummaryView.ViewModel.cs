@@ -349,7 +349,10 @@ namespace DLPConsoleWPF.Screens
             }));
         }
 
-        private static Dictionary<Guid, PatternDefinition> Patterns()
+        /// <summary>
+        /// Every pattern of the model by its id, exceptions included.
+        /// </summary>
+        internal static Dictionary<Guid, PatternDefinition> Patterns()
         {
             var model = DLPPatternsModel.Instance;
             return model.CustomPatterns.Concat(model.SystemPatterns).Concat(model.ExceptionPatterns)
