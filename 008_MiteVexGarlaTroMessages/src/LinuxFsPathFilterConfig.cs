@@ -31,12 +31,9 @@ namespace MiteVex.GarlaTro.Messages
 		{
 			base.SetConfig(config);
 		}
-		/// <summary>
-		/// Same type index as the base path filter, so both are treated as one filter type.
-		/// </summary>
 		public override int GetTypeIndex()
 		{
-			return(12);
+			return(RegistrationFilterTags.kLinuxFsPathIndex);
 		}
 	}
 }

@@ -48,6 +48,9 @@ namespace MiteVex.GarlaTro.Messages
 				case RegistrationFilterBase.kTypeNetAppPerpetrator:		result = new NetAppPerpetratorFilterConfig();	break;
 				case RegistrationFilterBase.kTypeSuccess:				result = new SuccessFilterConfig();				break;
 				case RegistrationFilterBase.kTypeWorkstation:			result = new WorkstationFilterConfig();			break;
+				case RegistrationFilterTags.kLinuxFsPathIndex:			result = new LinuxFsPathFilterConfig();			break;
+				case RegistrationFilterTags.kLinuxPerpetratorIndex:		result = new LinuxPerpetratorFilterConfig();	break;
+				case RegistrationFilterTags.kIpAddressIndex:			result = new IpAddressFilterConfig();			break;
 			}
 
 			return result;
@@ -149,6 +152,9 @@ namespace MiteVex.GarlaTro.Messages
 				case RegistrationFilterBase.kTypeNetAppPath:			result = new NetAppFsPathFilterConfig((NetAppFsPathFilterConfig)original);			break;
 				case RegistrationFilterBase.kTypeNetAppPerpetrator:		result = new NetAppPerpetratorFilterConfig((NetAppPerpetratorFilterConfig)original); break;
 				case RegistrationFilterBase.kTypeWorkstation:			result = new WorkstationFilterConfig((WorkstationFilterConfig)original);			break;
+				case RegistrationFilterTags.kLinuxFsPathIndex:			result = new LinuxFsPathFilterConfig((LinuxFsPathFilterConfig)original);			break;
+				case RegistrationFilterTags.kLinuxPerpetratorIndex:		result = new LinuxPerpetratorFilterConfig((LinuxPerpetratorFilterConfig)original);	break;
+				case RegistrationFilterTags.kIpAddressIndex:			result = new IpAddressFilterConfig((IpAddressFilterConfig)original);				break;
 			}
 
 			return result;
