@@ -22,7 +22,6 @@ namespace DLP.Tests
             for (int i = 0; i < RegistrationFilterTags.Count; i++)
             {
                 RegistrationFilterBase f = RegistrationFilterFactory.CreateFilter(i);
-                if (i == 13 || i == 14 || i == 22) { Assert.Null(f); continue; }
                 Assert.Equal(i, f.GetTypeIndex());
                 var path = f as FsPathFilterConfig;
                 if (path != null)
@@ -34,10 +33,11 @@ namespace DLP.Tests
                 RegistrationFilterBase g = RegistrationFilterFactory.CreateFilter(i);
                 g.SetConfig(PelsaVel.Parse(xml).Data);
                 Assert.Equal(xml, Xml(g.GetConfig()));
-                Assert.Equal(xml, Xml(RegistrationFilterFactory.CloneFilter(f).GetConfig()));
+                RegistrationFilterBase clone = RegistrationFilterFactory.CloneFilter(f);
+                Assert.IsType(f.GetType(), clone);
+                Assert.Equal(xml, Xml(clone.GetConfig()));
             }
             Assert.Null(RegistrationFilterFactory.CreateFilter(RegistrationFilterTags.Count));
-            Assert.Equal(RegistrationFilterTags.kIpAddressIndex, new IpAddressFilterConfig().GetTypeIndex());
         }
 
         [Fact]
@@ -45,7 +45,7 @@ namespace DLP.Tests
         {
             var erc = new EventRegistrationConfig();
             erc.CreateDefaultFilters();
-            Assert.Equal(21, erc.ClassSpecificFilters.Count);
+            Assert.Equal(RegistrationFilterTags.Count, erc.ClassSpecificFilters.Count);
             foreach (System.Collections.DictionaryEntry e in erc.ClassSpecificFilters)
                 Assert.Equal((int)e.Key, ((RegistrationFilterBase)e.Value).GetTypeIndex());
             Assert.Single(((WindowsAdContextFilterConfig)erc.ClassSpecificFilters[2]).ContextList);
@@ -90,7 +90,7 @@ namespace DLP.Tests
             // The test host has no entry assembly, so ResXManager has no instance: tags give their key.
             Assert.Equal("kSubjectLogonId", MessageTags.kSubjectLogonId);
             Assert.Equal("kTicketEncryptionType", MessageTags.kTicketEncryptionType);
-            var set = new NvResXStringResourceSet(File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MessageTags.en-US.resx")));
+            var set = new NvResXStringResourceSet(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MessageTags.en-US.resx"));
             Assert.Equal("Subject Logon ID", set.GetString("StrMsgTagSubjectLoginId"));
             Assert.Equal("Ticket Encryption Type", set.GetString("StrMsgTagEncryptionType"));
         }

@@ -28,8 +28,6 @@ namespace MiteVex.Common.Resources {
             _resxStream = stream;
             try {
                 _resxDoc.Load(stream);
-                // Only the stream constructor fills the dictionary; an instance built from a file
-                // name loads the document but finds no keys.
                 ReadResources();
             } catch (Exception ex) {
                 log.FatalFormat("Could not initialize resource reader with given stream.  Error: {0}", ex.Message);
@@ -54,6 +52,7 @@ namespace MiteVex.Common.Resources {
 
             try {
                 _resxDoc.Load(_fileName);
+                ReadResources();
             } catch (Exception ex) {
                 log.FatalFormat(errMsg, _fileName, ex.Message);
             }
