@@ -69,9 +69,7 @@ namespace DLPConsoleWPF.Core
                                 var share = h.Shares.FirstOrDefault(s => s.Name.Equals(ShareName, System.StringComparison.CurrentCultureIgnoreCase));
                                 if (share != null)
                                 {
-                                    // This target is built without RelativePath, unlike the
-                                    // single-host branch below.
-                                    targets.Add(new ScanTarget(scan, share));
+                                    targets.Add(new ScanTarget(scan, share, RelativePath));
                                 }
                             }
                         );

@@ -17,11 +17,7 @@ namespace DLPConsoleWPF.Screens
     public class DatabaseSettingsModel : INotifyPropertyChanged
     {
         private string _serverName;
-        /// <summary>
-        /// This starts as false, not null, so the saved IsDefaultIntegratedCredentials value is
-        /// read only after the property has been set to null.
-        /// </summary>
-        private bool? _isIntegratedSecuruty = false;
+        private bool? _isIntegratedSecuruty;
         private string _login;
         private string _password;
 
