@@ -27,6 +27,10 @@ namespace DLP.Tests
             Func<string, List<string>> list = name => (List<string>)type.GetProperty(name).GetValue(config);
             var dir = (string)type.GetMethod("GetSelfPath").Invoke(config, null);
             var files = new[] { "docCategories.lst", "excludeFiles.lst" }.Select(f => string.Format(@"{0}\{1}", dir, f)).ToList();
+            // The lists shipped beside the program: a .docx file falls in a category, an .exe is ignored.
+            Func<string, IEnumerable<string>> shipped = f => File.ReadAllLines(Path.Combine(dir, f)).Where(l => !l.StartsWith("@"));
+            Assert.Equal("Documents", DocumentCategory.FromSettings(shipped("docCategories.lst")).Single(c => c.Extensions.Contains(".docx")).Name);
+            Assert.Contains("*.exe", shipped("excludeFiles.lst"));
             try
             {
                 list("Categories").Clear();
