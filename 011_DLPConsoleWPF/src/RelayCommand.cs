@@ -20,8 +20,6 @@ namespace DLPConsoleWPF
 
         public RelayCommand(Action<object> execute, Predicate<object> canExecute)
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
             _execute = execute;
             _canExecute = canExecute;
         }
@@ -49,7 +47,7 @@ namespace DLPConsoleWPF
     public class RelayCommand<T> : RelayCommand
     {
         public RelayCommand(Action<T> execute, Predicate<T> canExecute)
-            : base(execute == null ? null : new Action<object>(p => execute((T)p)),
+            : base(p => execute((T)p),
                    canExecute == null ? null : new Predicate<object>(p => canExecute((T)p)))
         {
         }

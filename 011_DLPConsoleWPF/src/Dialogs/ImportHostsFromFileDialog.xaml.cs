@@ -9,8 +9,8 @@ using Microsoft.Win32;
 namespace DLPConsoleWPF.Dialogs
 {
     /// <summary>
-    /// Looks into the hosts a text file lists, one name or IP address a line; blank lines and
-    /// lines starting with '#' are skipped.
+    /// Looks into the hosts a text file lists, one name or IP address a line; blank lines are
+    /// skipped.
     /// </summary>
     public class ImportHostsFromFileDialogViewModel : ImportHostsViewModel
     {
@@ -44,7 +44,7 @@ namespace DLPConsoleWPF.Dialogs
                 return;
             }
             var hosts = lines.Select(l => l.Trim())
-                             .Where(l => l.Length > 0 && !l.StartsWith("#"))
+                             .Where(l => l.Length > 0)
                              .Distinct(StringComparer.CurrentCultureIgnoreCase)
                              .ToList();
             InvestigateHosts(networkScanner, hosts);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,8 +19,6 @@ namespace DLPConsoleWPF.Screens
             public string UncPath { get; set; }
             public DLPCommon.ScanStatus Status { get; set; }
             public Errors Error { get; set; }
-            /// <summary>Hits of all patterns in the target's results of the scan's last run; null without them.</summary>
-            public long? Hits { get; set; }
         }
 
         public static readonly DependencyProperty CurrentHostProperty =
@@ -81,7 +77,7 @@ namespace DLPConsoleWPF.Screens
                         .Where(t => t.HostId == host.Id)
                         .ToList()
                         .Where(t => share == null || t.ShareId == share.Id)
-                        .Select(t => new TargetRow { Scan = t.Scan, UncPath = t.UncPath, Status = (DLPCommon.ScanStatus)t.LastStatus, Error = (Errors)t.LastError, Hits = LastRunHits(t) })
+                        .Select(t => new TargetRow { Scan = t.Scan, UncPath = t.UncPath, Status = (DLPCommon.ScanStatus)t.LastStatus, Error = (Errors)t.LastError })
                         .OrderBy(r => r.Scan != null ? r.Scan.Name : "")
                         .ToList();
                 }
@@ -89,23 +85,5 @@ namespace DLPConsoleWPF.Screens
             TargetsGrid.ItemsSource = rows;
             NoData.Visibility = rows.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
         }
-
-        private static long? LastRunHits(ScanTarget target)
-        {
-            if (target.Scan == null)
-                return null;
-            var dbPath = ScanResults.TargetDbPath(target.ScanId, target.Scan.LastScanDateTime, target);
-            try
-            {
-                return File.Exists(dbPath) ? ScanResults.ReadHits(dbPath, 1).Values.Sum() : (long?)null;
-            }
-            catch (Exception e)
-            {
-                logger.Warn("Results of {0} can't be read: {1}", dbPath, e.Message);
-                return null;
-            }
-        }
-
-        private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
     }
 }

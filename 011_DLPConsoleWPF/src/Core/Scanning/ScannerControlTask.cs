@@ -148,14 +148,12 @@ namespace DLPController.Common.Scanning
     public class ScannerWatcher : AbstractTask
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
-        private const int MaxFailedPolls = 3;
 
         private class WatchedTask
         {
             public ScanId ScanId;
             public ScanTarget Target;
             public ScanProgress Last;
-            public int FailedPolls;
         }
 
         private readonly ScannerControlTask _controller;
@@ -250,13 +248,10 @@ namespace DLPController.Common.Scanning
             try
             {
                 progress = DLPScanner.Rpc(Host, Port).GetProgress(task.ScanId, task.Target.ScanTaskId);
-                task.FailedPolls = 0;
             }
             catch (Exception ex)
             {
                 logger.Error("GetProgress({0}, {1}) on {2}:{3} failed: {4}", task.ScanId.Value, task.Target.ScanTaskId, Host, Port, ex.Message);
-                if (++task.FailedPolls < MaxFailedPolls)
-                    return;
                 progress = task.Last != null ? task.Last.Clone() : new ScanProgress();
                 progress.Status = ScanStatus.Error;
                 progress.Error = Errors.DlpErrorCantConnectToMachine;
