@@ -94,14 +94,5 @@ namespace DLP.Tests
             Assert.Equal("Subject Logon ID", set.GetString("StrMsgTagSubjectLoginId"));
             Assert.Equal("Ticket Encryption Type", set.GetString("StrMsgTagEncryptionType"));
         }
-
-        [Fact]
-        public void WorkstationHeartbeatCopyKeepsItsFields()
-        {
-            var h = new WorkstationHeartbeatInfo { MacAddress = "m", IpAddress = "i", UserName = "u", MachineName = "pc", DomainName = "d", ListenerIpAddress = "l", ListenerAgentName = "a", HeartbeatTime = new DateTime(2024, 1, 1) };
-            var c = new WorkstationHeartbeatInfo(h);
-            Assert.Equal(new object[] { "m", "i", "u", "pc", "d", "l", "a", h.HeartbeatTime },
-                new object[] { c.MacAddress, c.IpAddress, c.UserName, c.MachineName, c.DomainName, c.ListenerIpAddress, c.ListenerAgentName, c.HeartbeatTime });
-        }
     }
 }

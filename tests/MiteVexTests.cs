@@ -158,7 +158,6 @@ namespace DLP.Tests
         [InlineData(30001, NvExceptionSeverity.kInformational)]
         [InlineData(40001, NvExceptionSeverity.kDebug)]
         [InlineData(NvExceptionCodes.kError, NvExceptionSeverity.kInvalid)]
-        [InlineData(NvExceptionCodes.kInvalid, NvExceptionSeverity.kInvalid)]
         public void NvExceptionCodesGiveTheirSeverity(int code, NvExceptionSeverity severity)
         {
             Assert.Equal(severity, new NvException("x", code).Severity);

@@ -87,20 +87,23 @@ namespace DLP.Tests
             return progress;
         }
 
-        private static List<string> Query(string dbFile, string sql)
+        private static List<string> Query(string dbFile, string sql, string patternId = null)
         {
             var rows = new List<string>();
             using (var connection = new SqliteConnection("Data Source=" + dbFile + ";Version=3"))
             {
                 connection.Open();
                 using (var command = new SqliteCommand(sql, connection))
-                using (var reader = command.ExecuteReader())
-                    while (reader.Read())
-                    {
-                        var values = new object[reader.FieldCount];
-                        reader.GetValues(values);
-                        rows.Add(string.Join("|", values));
-                    }
+                {
+                    command.Parameters.AddWithValue("@patternId", patternId);
+                    using (var reader = command.ExecuteReader())
+                        while (reader.Read())
+                        {
+                            var values = new object[reader.FieldCount];
+                            reader.GetValues(values);
+                            rows.Add(string.Join("|", values));
+                        }
+                }
             }
             return rows;
         }
@@ -230,8 +233,8 @@ namespace DLP.Tests
                 "|e.zip|" + definitions[3].PatternId + "|" + Path.Combine(folder, "e.zip"), "|e.zip|" + definitions[2].PatternId + "|Unsupported File Type"
             }, secrets);
             Assert.Equal(new[] { "a.txt|" + email + "|2", "b.txt|" + email + "|1" },
-                Query(db, "SELECT f.Name, t.PatternId, t.HitsCount FROM SecretStats t JOIN Files f ON f.FileId = t.FileId WHERE t.PatternId = '" + email + "' ORDER BY f.Name"));
-            Assert.Equal(new[] { "3|2|2|1" }, Query(db, "SELECT TotalHitsCount1, TotalHitsCount2, TotalFilesCount1, TotalFilesCount2 FROM Stats WHERE PatternId = '" + email + "'"));
+                Query(db, "SELECT f.Name, t.PatternId, t.HitsCount FROM SecretStats t JOIN Files f ON f.FileId = t.FileId WHERE t.PatternId = @patternId ORDER BY f.Name", email));
+            Assert.Equal(new[] { "3|2|2|1" }, Query(db, "SELECT TotalHitsCount1, TotalHitsCount2, TotalFilesCount1, TotalFilesCount2 FROM Stats WHERE PatternId = @patternId", email));
             Assert.Equal(new[] { "2|5|2|2" }, Query(db, "SELECT FoldersCount, FilesCount, FilesWithHits1, TotalFilesCount1 FROM Resources"));
         }
 
