@@ -136,7 +136,7 @@ namespace DLPCommon
             logger.Debug(string.Format("starting task: {0}", GetTaskName()));
             lock (_threadAccessLock)
             {
-                if (_thread == null)
+                if (_thread == null || !_thread.IsAlive)
                 {
                     _thread = new Thread(Run)
                     {
