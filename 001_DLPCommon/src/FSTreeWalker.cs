@@ -248,8 +248,18 @@ namespace DLPCommon
                     {
                         // Sizes are summed before filtering, so the reported directory size
                         // includes excluded files.
-                        sizeAccumulator += file.Length;
                         strFile = file.FullName;
+                        long fileLength;
+                        try
+                        {
+                            fileLength = file.Length;
+                        }
+                        catch (Exception exl)
+                        {
+                            logger.Error("Error on reading length of file {0}: {1}", strFile, exl.Message);
+                            continue;
+                        }
+                        sizeAccumulator += fileLength;
                         if (!IsExcluded(file) && OnFile != null)
                         {
                             try
@@ -313,6 +323,16 @@ namespace DLPCommon
                     foreach (var subDir in subDirs)
                     {
                         strSubdir = subDir.FullName;
+                        FileAttributes subDirAttributes;
+                        try
+                        {
+                            subDirAttributes = subDir.GetAttributes();
+                        }
+                        catch (Exception exa)
+                        {
+                            logger.Error("Error on reading attributes of directory {0}: {1}", strSubdir, exa.Message);
+                            continue;
+                        }
                         // Example: with LimitDepthValue 2, subfolders at levels 1 and 2 are walked
                         // and level 3 is skipped.
                         if (_extraScanOptions != null &&
@@ -321,7 +341,7 @@ namespace DLPCommon
                         {
                             logger.Info("Folder depth limit reached: {0}, skipping folder: {1}", _extraScanOptions.LimitDepthValue, subDir.FullName);
                         }
-                        else if ((subDir.GetAttributes()& FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
+                        else if ((subDirAttributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
                         {
                             logger.Warn("Reparse point: {0}, skipping.. ", subDir.FullName);
                         }
