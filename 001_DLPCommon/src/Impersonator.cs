@@ -64,7 +64,14 @@ namespace DLPCommon
 				if (!rv)
 					throw new Win32Exception();
 
-				_impersonationContext = WindowsIdentity.Impersonate(tokenHandle);
+				try
+				{
+					_impersonationContext = WindowsIdentity.Impersonate(tokenHandle);
+				}
+				finally
+				{
+					CloseHandle(tokenHandle);
+				}
 			}
             catch (Exception ex)
             {
