@@ -12,6 +12,7 @@ namespace DLPCommon
   public class ScannerRpc : MarshalByRefObject, IScannerRpc
   {
     private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+    private Timer exitTimer;
 
     public delegate void OnPingHandler();
     public delegate void OnGetProgressHandler();
@@ -132,6 +133,7 @@ namespace DLPCommon
         );
 
       // One second delay, period -1 so the timer fires only once.
+      exitTimer = t;
       t.Change(1000, -1);
 
       logger.Info("Scanner processed Quit request, exit timer is intiated.. ");
