@@ -90,8 +90,8 @@ namespace DLPScanner
         }
 
         /// <summary>
-        /// Takes a name like "report.pdf"; only the part after the first dot is tested, so
-        /// "a.tar.gz" gives "tar".
+        /// Takes a name like "report.pdf"; only the part after the last dot is tested, so
+        /// "a.tar.gz" gives "gz".
         /// </summary>
         public Boolean FileTypeSupported(string FileExtension)
         {
@@ -100,7 +100,7 @@ namespace DLPScanner
 
             // A string with no dot makes rootfs[1] throw.
             var rootfs = FileExtension.Split('.');
-            string extension = rootfs[1].ToLower();
+            string extension = rootfs[Math.Max(1, rootfs.Length - 1)].ToLower();
 
             if (excludetypes.BinarySearch(extension) > -1)
                 return (false); // Exclude list overides everything
