@@ -27,7 +27,7 @@ namespace DLPScanner.Patterns
 
                     // A keyword wrapped in matching single or double quotes is searched without
                     // them, e.g. "\"SSN\"" becomes "SSN".
-                    if ((trimmed.StartsWith("\"") && trimmed.EndsWith("\"")) || (trimmed.StartsWith("\'") && trimmed.EndsWith("\'")))
+                    if (trimmed.Length > 1 && ((trimmed.StartsWith("\"") && trimmed.EndsWith("\"")) || (trimmed.StartsWith("\'") && trimmed.EndsWith("\'"))))
                     {
                         t = trimmed.Substring(1, trimmed.Length - 2);
                     }
