@@ -14,8 +14,8 @@ namespace DLPScanner
 		protected Dictionary<long, Child> _childrenById = new Dictionary<long, Child>();
 		protected Dictionary<string, Child> _childrenByName = new Dictionary<string, Child>();
 		/// <summary>
-		/// Holds the id of the most recently inserted child, not the largest, so inserting ids out
-		/// of order makes CalcNextChildId return a value based on the last one.
+		/// Holds the largest id inserted so far, so CalcNextChildId returns a value above every
+		/// existing child's id.
 		/// </summary>
 		protected long _maxChildId = 0;
 
@@ -49,7 +49,7 @@ namespace DLPScanner
 			// renamed id leaves the old name entry pointing to the stale object.
 			_childrenByName[childName] = child;
 			_childrenById[childId] = child;
-			_maxChildId = childId;
+			_maxChildId = System.Math.Max(_maxChildId, childId);
 		}
 
 		public long CalcNextChildId()
