@@ -621,7 +621,7 @@ namespace DLPScanner
                                                 // secretId is passed as the starting id for the
                                                 // copied rows, so it is moved forward here to keep
                                                 // later inserts for this file from reusing ids.
-                                                secretId += (secretId + inserted);
+                                                secretId += inserted;
                                             }
                                         }
 
@@ -831,7 +831,7 @@ namespace DLPScanner
                         // drop the root and the separator after it (+1).
                         if (pathLen > _targetInfo.ResourcePathLength)
                                 relativePath =    o.FullName.Substring(prefixLen + _targetInfo.ResourcePathLength + 1,
-                                                        pathLen - _targetInfo.ResourcePathLength - 1 - prefixLen);
+                                                        pathLen - _targetInfo.ResourcePathLength - 1);
 
                         // Directory ids are assigned in walk order starting at 1. Files that
                         // follow are attributed to this id.
