@@ -62,12 +62,15 @@ namespace DLPScanner
 
 
       Scan scan = null;
-      // Check-then-insert is not atomic, so two concurrent starts for a new scan id may each
-      // create a Scan.
-      if (!_scansById.TryGetValue(scanId, out scan))
+      // Check-then-insert runs under the dictionary lock, so concurrent starts for a new scan id
+      // share one Scan.
+      lock (_scansById.DictionaryLock)
       {
-        scan = new Scan();
-        _scansById[scanId] = scan;
+        if (!_scansById.TryGetValue(scanId, out scan))
+        {
+          scan = new Scan();
+          _scansById[scanId] = scan;
+        }
       }
       var scanTaskId = NextTaskId();
       var storage = new Storage(new ResourceTree());
