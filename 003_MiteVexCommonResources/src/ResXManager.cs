@@ -197,11 +197,12 @@ namespace MiteVex.Common.Resources {
         }
 
         public bool SetCulture(CultureInfo cultureInfo) {
-            // Checks the target file by textual replacement of the current culture name; the
-            // cached file name itself is not updated.
+            // Checks the target file by textual replacement of the current culture name; on
+            // success the cached file name is cleared so it is rebuilt for the new culture.
             string newResxFileName = ResxFileName.Replace(_cultureInfo.Name, cultureInfo.Name);
             if (File.Exists(newResxFileName)) {
                 _cultureInfo = (CultureInfo)cultureInfo.Clone();
+                resxFileName = null;
                 return true;
             }
             return false;
