@@ -166,24 +166,31 @@ namespace MiteVex.Common.Util
                     initialRetryManagerDelegate.Invoke();
                 if (result == RetryManagerOperationResult.kSuccess)
                 {
-                    setState(RetryManagerState.kRunning, true);
-
-                    // On success the backoff timer is replaced. The periodic action first runs
-                    // after one full PeriodicInterval, not at once.
-                    if (timer != null)
+                    lock (tokenLock)
                     {
-                        timer.Dispose();
-                    }
+                        // A Stop or Dispose that came first leaves the manager stopped.
+                        if (!disposed && State != RetryManagerState.kStopped)
+                        {
+                            setState(RetryManagerState.kRunning, true);
 
-                    timer = null;
+                            // On success the backoff timer is replaced. The periodic action first runs
+                            // after one full PeriodicInterval, not at once.
+                            if (timer != null)
+                            {
+                                timer.Dispose();
+                            }
 
-                    // With no periodic delegate, nothing is scheduled after success.
-                    if (this.PeriodicRetryManagerDelegate != null)
-                    {
-                        TimerCallback cb = new
-                            TimerCallback(this.periodicCallback);
-                        timer = new Timer(cb, null,
-                            PeriodicInterval, PeriodicInterval);
+                            timer = null;
+
+                            // With no periodic delegate, nothing is scheduled after success.
+                            if (this.PeriodicRetryManagerDelegate != null)
+                            {
+                                TimerCallback cb = new
+                                    TimerCallback(this.periodicCallback);
+                                timer = new Timer(cb, null,
+                                    PeriodicInterval, PeriodicInterval);
+                            }
+                        }
                     }
                 }
                 else
@@ -207,11 +214,14 @@ namespace MiteVex.Common.Util
                         }
                     }
 
-                    if (timer != null)
+                    lock (tokenLock)
                     {
-                        // The next attempt is due after retryInterval. The doubled period gives a
-                        // later tick in case that one is skipped by the token guard.
-                        timer.Change(retryInterval, 2 * retryInterval);
+                        if (timer != null)
+                        {
+                            // The next attempt is due after retryInterval. The doubled period gives a
+                            // later tick in case that one is skipped by the token guard.
+                            timer.Change(retryInterval, 2 * retryInterval);
+                        }
                     }
                 }
             }
@@ -321,13 +331,16 @@ namespace MiteVex.Common.Util
                 log.InfoFormat("Stop(): State == {0}", State.ToString());
             }
 
-            // Clearing succeeded here makes the next Start begin with the initial phase.
-            setState(RetryManagerState.kStopped, false);
-
-            if (timer != null)
+            lock (tokenLock)
             {
-                timer.Dispose();
-                timer = null;
+                // Clearing succeeded here makes the next Start begin with the initial phase.
+                setState(RetryManagerState.kStopped, false);
+
+                if (timer != null)
+                {
+                    timer.Dispose();
+                    timer = null;
+                }
             }
         }
 
@@ -352,19 +365,22 @@ namespace MiteVex.Common.Util
 
         protected virtual void Dispose(bool disposing)
         {
-            if (!disposed)
+            lock (tokenLock)
             {
-                if (disposing)
+                if (!disposed)
                 {
-                    if (timer != null)
+                    if (disposing)
                     {
-                        timer.Dispose();
-                        timer = null;
+                        if (timer != null)
+                        {
+                            timer.Dispose();
+                            timer = null;
+                        }
                     }
+                    // The flag is set even when called without disposing, so initialCallback skips
+                    // later ticks.
+                    disposed = true;
                 }
-                // The flag is set even when called without disposing, so initialCallback skips
-                // later ticks.
-                disposed = true;
             }
         }
         #endregion //IDisposable Members
