@@ -33,8 +33,8 @@ namespace MiteVex.GarlaTro.Messages
 		}
 
 		/// <summary>
-		/// The copy omits module status, agent features and both policy revisions, which fall back
-		/// to defaults. It also throws if the original has no id.
+		/// The copy carries over module status, agent features and both policy revisions.
+		/// It also throws if the original has no id.
 		/// </summary>
 		public AgentInfo( AgentInfo original ) : base( original )
 		{
@@ -44,6 +44,10 @@ namespace MiteVex.GarlaTro.Messages
 			this.lastAttempt = original.lastAttempt;
 			this.currentTime	= original.currentTime;
 			this.revision = original.revision;
+			this.moduleStatus = original.moduleStatus == null ? null : (Hashtable)original.moduleStatus.Clone();
+			this.agentFeatures = original.agentFeatures == null ? null : (Hashtable)original.agentFeatures.Clone();
+			this.policiesRevision = original.policiesRevision;
+			this.collectionsRevision = original.collectionsRevision;
 		}
 
 		public override int ClassSchemaRevision
