@@ -140,10 +140,13 @@ namespace MiteVex.GarlaTro.Messages
 		}
 
 		/// <summary>
-		/// Add and Remove do not check for null, unlike the indexer, Count and ContainsKey; Add
+		/// Add creates the table when it is null and Remove ignores a null table; Add
 		/// also throws on a duplicate id.
 		/// </summary>
 		public void Add(long policyId, AgentPolicy agentPolicy) {
+			if (policies == null) {
+				policies = new Hashtable();
+			}
 			policies.Add(policyId, agentPolicy);
 		}
 
@@ -156,7 +159,9 @@ namespace MiteVex.GarlaTro.Messages
 		}
 
 		public void Remove(long policyId) {
-			policies.Remove(policyId);
+			if (policies != null) {
+				policies.Remove(policyId);
+			}
 		}
 
 		/// <summary>
