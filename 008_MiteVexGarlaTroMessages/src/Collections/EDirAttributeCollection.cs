@@ -84,9 +84,9 @@ namespace MiteVex.GarlaTro.Messages.Collections
 
     public override int Count()
     {
-      // Throws when the field is still null, which holds after the default constructor until
-      // Members is read or SetConfig runs.
-      return this.members.Count;
+      // The field is still null after the default constructor until Members is read or
+      // SetConfig runs; that case counts as zero.
+      return this.members == null ? 0 : this.members.Count;
     }
 
     public override BaseCollection Clone()
@@ -96,7 +96,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
       // deep copy
       StringCollection member = new StringCollection();
       // Strings are immutable, so copying the references gives an independent collection.
-      foreach (string item in this.members)
+      foreach (string item in this.Members)
       {
         member.Add(item);
       }
