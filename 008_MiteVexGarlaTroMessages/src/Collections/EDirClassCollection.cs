@@ -106,7 +106,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		/// </summary>
 		public override int Count()
 		{
-			return this.members.Count;
+			return this.members == null ? 0 : this.members.Count;
 		}
 
 		/// <summary>
@@ -116,11 +116,13 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		public override BaseCollection Clone()
 		{
 			object obj = base.MemberwiseClone();
-			StringCollection svc = new StringCollection();
-			foreach (string member in this.members) {
-				svc.Add(member);
+			if (this.members != null) {
+				StringCollection svc = new StringCollection();
+				foreach (string member in this.members) {
+					svc.Add(member);
+				}
+				((EDirClassCollection)obj).members = svc;
 			}
-			this.members = svc;
 			return (BaseCollection)obj;
 		}
 
