@@ -109,14 +109,13 @@ namespace MiteVex.GarlaTro.Messages.Collections
 
 			List<FilterContext> membersCopy = new List<FilterContext>();
 			// The contexts themselves are shared, not copied; only the list is new.
-			foreach(FilterContext member in members)
+			foreach(FilterContext member in Members)
 			{
 					membersCopy.Add( member );
 			}
 			
-			// Like EDirObjectCollection.Clone, this replaces this instance's list while the copy
-			// keeps the original list.
-			members = membersCopy;
+			// The copy gets the new list while this instance keeps the original list.
+			((EDirContextCollection) copy).members = membersCopy;
 			return (BaseCollection) copy;
 		}
 
