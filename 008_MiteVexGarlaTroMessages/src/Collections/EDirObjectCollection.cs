@@ -116,14 +116,14 @@ namespace MiteVex.GarlaTro.Messages.Collections
 			object copy = this.MemberwiseClone();
 
 			StringCollection membersCopy = new StringCollection();
+			if( null != members )
 			foreach(string member in members)
 			{
 				membersCopy.Add( member );
 			}
 			
-			// The new list is assigned to this instance, not to the copy, so the copy keeps the
-			// shared list.
-			members = membersCopy;
+			// The new list is assigned to the copy, so the copy no longer shares the list.
+			((EDirObjectCollection) copy).members = membersCopy;
 			return (BaseCollection) copy;
 		}
 
