@@ -107,15 +107,15 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		}
         public override BaseCollection Clone()
         {
-            // The clone shares this instance's list, and the new list is assigned to this instance
-            // rather than the clone; Perpetrator items are not copied either way.
+            // The clone gets its own copy of the list, while this instance keeps its original
+            // list; Perpetrator items are not copied either way.
             object clone = this.MemberwiseClone();
             List<Perpetrator> newList = new List<Perpetrator>();
             foreach(Perpetrator p in this.members)
             {
             newList.Add(p);
             }
-            members = newList;
+            ((EDirPerpetratorCollection)clone).members = newList;
             return (BaseCollection)clone;
         }
 
