@@ -107,7 +107,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		/// </summary>
 		public override int Count()
 		{
-			return this.members.Count;
+			return this.members == null ? 0 : this.members.Count;
 		}
 
 		/// <summary>
@@ -118,11 +118,14 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		{
 			object obj = base.MemberwiseClone();
 			StringCollection svc = new StringCollection();
-			foreach (string member in this.members)
+			if (this.members != null)
 			{
-				svc.Add(member);
+				foreach (string member in this.members)
+				{
+					svc.Add(member);
+				}
 			}
-			this.members = svc;
+			((IpAddressCollection)obj).members = svc;
 			return (BaseCollection)obj;
 		}
 
