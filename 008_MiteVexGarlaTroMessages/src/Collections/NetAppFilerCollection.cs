@@ -156,9 +156,9 @@ namespace MiteVex.GarlaTro.Messages.Collections
 				list.Add(server);
 			}
 
-			// The copied list is given to this instance, not to the clone held in result; the
-			// clone keeps the list that was there before.
-			members = list;
+			// The copied list is given to the clone held in result; this instance keeps the
+			// list that was there before.
+			((NetAppFilerCollection)result).members = list;
 			return (BaseCollection)result;
 		}
 
