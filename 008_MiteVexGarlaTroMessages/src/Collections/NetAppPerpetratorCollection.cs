@@ -161,9 +161,9 @@ namespace MiteVex.GarlaTro.Messages.Collections
                 cloneMembers.Add(p);
 			}
 
-            // The new list is assigned to this instance, not to the clone, so the clone keeps the
-            // original list. The Perpetrator objects themselves are shared between both.
-            members = cloneMembers;
+            // The new list is assigned to the clone, so the clone has its own list.
+            // The Perpetrator objects themselves are shared between both.
+            ((NetAppPerpetratorCollection)clone).members = cloneMembers;
 
             return (BaseCollection)clone;
 		}
