@@ -104,7 +104,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		/// </summary>
 		public override int Count()
 		{
-			return members.Count;
+			return members == null ? 0 : members.Count;
 		}
 
 		/// <summary>
@@ -114,11 +114,14 @@ namespace MiteVex.GarlaTro.Messages.Collections
 		public override BaseCollection Clone()
 		{
 			object obj = base.MemberwiseClone();
-			StringCollection svc = new StringCollection();
-			foreach (string member in this.members) {
-				svc.Add(member);
+			if (this.members != null)
+			{
+				StringCollection svc = new StringCollection();
+				foreach (string member in this.members) {
+					svc.Add(member);
+				}
+				((WindowsAdAttributeCollection)obj).members = svc;
 			}
-			this.members = svc;
 			return (BaseCollection)obj;
 		}
 
