@@ -148,7 +148,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 				fcList.Add(fp);
 			}
 
-            this.members = fcList;
+            ((WindowsAdContextCollection)obj).members = fcList;
 			return (BaseCollection)obj;
 		}
 
