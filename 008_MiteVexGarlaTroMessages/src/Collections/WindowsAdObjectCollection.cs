@@ -118,8 +118,8 @@ namespace MiteVex.GarlaTro.Messages.Collections
 
 		public override int Count()
 		{
-			// Reads the field directly, so members must already be set.
-			return members.Count;
+			// Reads the field directly; a null field counts as empty.
+			return members == null ? 0 : members.Count;
 		}
 
 		public override BaseCollection Clone()
@@ -130,6 +130,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
 
 			// replace reference members with clones
 			StringCollection newMembers = new StringCollection();
+			if (this.members != null)
 			foreach (string name in this.members)
 				newMembers.Add(name);
 			((WindowsAdObjectCollection)obj).members = newMembers;
