@@ -142,7 +142,7 @@ namespace MiteVex.GarlaTro.Messages.Collections
         public override int Count()
         {
             // This reads the field, not the property, so it counts only an existing list.
-            return members.Count;
+            return members == null ? 0 : members.Count;
         }
 
         /// <summary>
@@ -153,12 +153,15 @@ namespace MiteVex.GarlaTro.Messages.Collections
         {
             object obj = base.MemberwiseClone();
             List<WindowsFsPathEntry> fspTList = new List<WindowsFsPathEntry>();
-            foreach (WindowsFsPathEntry to in this.members)
+            if (this.members != null)
             {
-                fspTList.Add(to);
+                foreach (WindowsFsPathEntry to in this.members)
+                {
+                    fspTList.Add(new WindowsFsPathEntry(to));
+                }
             }
 
-            this.members = fspTList;
+            ((WindowsFsPathCollection)obj).members = fspTList;
 
             return (BaseCollection)obj;
         }
