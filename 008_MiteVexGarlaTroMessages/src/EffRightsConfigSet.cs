@@ -26,12 +26,15 @@ namespace MiteVex.GarlaTro.Messages
         public EffRightsConfigSet(EffRightsConfigSet original)
             : base(original)
 		{
-			// This throws if the original's configs is null. Each entry is deep-copied, but the
+			// A null configs in the original stays null in the copy. Each entry is deep-copied, but the
 			// keys are shared.
-			configs = new Hashtable(original.configs.Count);
-			foreach(DictionaryEntry de in original.configs)
+			if(original.configs != null)
 			{
-				configs.Add(de.Key, new EffRightsConfig( (EffRightsConfig)de.Value) );
+				configs = new Hashtable(original.configs.Count);
+				foreach(DictionaryEntry de in original.configs)
+				{
+					configs.Add(de.Key, new EffRightsConfig( (EffRightsConfig)de.Value) );
+				}
 			}
 
 			revision = original.revision;
@@ -46,7 +49,7 @@ namespace MiteVex.GarlaTro.Messages
 		{
 			get
 			{
-			           // Only this getter creates the table. Until it runs, the indexer, Add and
+			           // Only this getter creates the table. Until it runs, the indexer and
 			           // Remove do nothing because configs is null.
 			           if (configs == null)
 				{
@@ -120,8 +123,7 @@ namespace MiteVex.GarlaTro.Messages
 		public void Add(Guid policyIdGuid, EffRightsConfig effRightsConfig)
 		{
 			// Hashtable.Add throws if the same policy Guid is added twice.
-			if(configs != null)
-				configs.Add(policyIdGuid, effRightsConfig);
+			Configs.Add(policyIdGuid, effRightsConfig);
 		}
 
 		public bool ContainsKey(object key)
