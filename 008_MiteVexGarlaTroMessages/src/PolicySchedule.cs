@@ -130,8 +130,8 @@ namespace MiteVex.GarlaTro.Messages
 			this.scheduleOrigin		= original.scheduleOrigin;
 			this.enabled			= original.enabled;
 			// Each entry is copied so the two schedules do not share entries.
-			this.entries			= new ArrayList(original.entries.Count);
-			foreach(object obj in original.entries)
+			this.entries			= new ArrayList(original.Entries.Count);
+			foreach(object obj in original.Entries)
 			{
 				PolicyScheduleEntry cloned = new PolicyScheduleEntry((PolicyScheduleEntry)obj);
 				entries.Add(cloned);
