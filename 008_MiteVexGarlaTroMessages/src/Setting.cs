@@ -203,7 +203,7 @@ namespace MiteVex.GarlaTro.Messages
 		public int KeyId
 		{
 			get { return keyId; }
-			// KeyId, LongValue, DecimalValue and DateTimeValue do not call SetDirty, unlike the
+			// KeyId does not call SetDirty, unlike the
 			// other setters.
 			set { keyId = value; }
 		}
@@ -211,19 +211,40 @@ namespace MiteVex.GarlaTro.Messages
 		public long LongValue
 		{
 			get { return longValue; }
-			set { longValue = value; }
+			set
+			{
+				if (this.longValue != value)
+				{
+					this.longValue = value;
+					this.SetDirty();
+				}
+			}
 		}
 
 		public decimal DecimalValue
 		{
 			get { return decimalValue; }
-			set { decimalValue = value; }
+			set
+			{
+				if (this.decimalValue != value)
+				{
+					this.decimalValue = value;
+					this.SetDirty();
+				}
+			}
 		}
 
 		public DateTime DateTimeValue
 		{
 			get { return dateTimeValue; }
-			set { dateTimeValue = value; }
+			set
+			{
+				if (this.dateTimeValue != value)
+				{
+					this.dateTimeValue = value;
+					this.SetDirty();
+				}
+			}
 		}
 		#endregion public properties
 
