@@ -122,13 +122,10 @@ public class PCRECpp : IDisposable
         return (ushort)Marshal.ReadInt16(NameEntry(i));
     }
 
-    /// <summary>Name of the group with that number, or null if it has none.</summary>
-    public string GetName(int group)
+    /// <summary>Name in the i-th named entry.</summary>
+    public string GetName(int i)
     {
-        for (int i = 0; i < NamesCount(); ++i)
-            if (GetNameIndex(i) == group)
-                return Marshal.PtrToStringUni(NameEntry(i) + 2);
-        return null;
+        return Marshal.PtrToStringUni(NameEntry(i) + 2);
     }
 
     public void Optimized()

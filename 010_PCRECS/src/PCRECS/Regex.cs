@@ -90,7 +90,7 @@ namespace PCRECS
             {
                 // Maps the i-th name entry to the group index it labels.
                 int index = mRegex.GetNameIndex(i);
-                mGroups[index].Name = mRegex.GetName(index);
+                mGroups[index].Name = mRegex.GetName(i);
             }
 
             // make it faster.
