@@ -95,7 +95,10 @@ namespace DLPConsoleWPF.Common
                     data.AddRange(_categories);
                     File.WriteAllLines(String.Format(@"{0}\{1}", GetSelfPath(), CATEGORIES_FILE), data);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    logger.Error(ex);
+                }
             }
         }
         void SaveExcludeList()
@@ -108,7 +111,10 @@ namespace DLPConsoleWPF.Common
                     data.AddRange(_excludeExtensions);
                     File.WriteAllLines(String.Format(@"{0}\{1}", GetSelfPath(), EXCLUDELIST_FILE), data);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    logger.Error(ex);
+                }
             }
         }
 
@@ -236,8 +242,8 @@ namespace DLPConsoleWPF.Common
 
             if (AdditionalDocumentCategories.TryGetValue(cat, out exts))
             {
-                // A plain substring test against the stored extension text.
-                if (!exts.Contains(ext))
+                // A whole-entry test against the stored extension list.
+                if (!exts.Split(',', ';').Select(x => x.Trim()).Contains(ext))
                 {
                     exts += "," + ext;
                     AdditionalDocumentCategories[cat] = exts;
@@ -261,7 +267,7 @@ namespace DLPConsoleWPF.Common
             if (!AdditionalDocumentCategories.TryGetValue(cat, out exts))
                 return false;
 
-            return exts.Contains(ext);
+            return exts.Split(',', ';').Select(x => x.Trim()).Contains(ext);
         }
 
         /// <summary>
