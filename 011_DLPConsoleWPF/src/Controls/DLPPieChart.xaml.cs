@@ -121,7 +121,7 @@ namespace DLPConsoleWPF.Controls
 
         public KeyValuePair<string, int> SelectedItem
         {
-            get { return (KeyValuePair<string, int>)GetValue(SelectedItemProperty); }
+            get { return ((KeyValuePair<string, int>?)GetValue(SelectedItemProperty)).GetValueOrDefault(); }
             set { SetValue(SelectedItemProperty, value); }
         }
 
