@@ -39,7 +39,7 @@ namespace DLPConsoleWPF.Controls
                 {
                     TextRange tr = new TextRange(ContentBox.Document.ContentStart, ContentBox.Document.ContentEnd);
                     // File.Exists was checked above, so this only opens the existing file.
-                    using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.OpenOrCreate))
+                    using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     {
                         tr.Load(fs, DataFormats.Rtf);
                     }
