@@ -24,6 +24,7 @@ namespace DLPConsoleWPF.Controls
         public HitFilterSlider()
         {
             this.InitializeComponent();
+            DataChanged(this, new DependencyPropertyChangedEventArgs(DataProperty, this.Data, this.Data));
         }
 
         public OnHitFilterSliderValueChanged OnHitFilterSliderValueChanged { get; set; }
@@ -162,10 +163,10 @@ namespace DLPConsoleWPF.Controls
             
             if (control.ExplicitWidth != null)
             {
-                // The width between the end images is split across steps - 2 gaps. Example:
-                // ExplicitWidth 200, end images 10 each, 5 values: (200 - 20) / 3 = 60 per step.
-                // With fewer than 3 values the divisor is zero or negative.
-                control.stepSize = (control.ExplicitWidth.Value - control.leftElement.ActualWidth - control.rightElement.ActualWidth) / (steps - 2);
+                // The width between the end images is split across steps - 1 gaps. Example:
+                // ExplicitWidth 200, end images 10 each, 5 values: (200 - 20) / 4 = 45 per step.
+                // With fewer than 2 values the divisor is zero or negative.
+                control.stepSize = (control.ExplicitWidth.Value - control.leftElement.ActualWidth - control.rightElement.ActualWidth) / (steps - 1);
             }
             else
             {
@@ -188,8 +189,7 @@ namespace DLPConsoleWPF.Controls
                     {                        
                         var actualWidth = control.ExplicitWidth.Value - control.leftElement.ActualWidth - control.rightElement.ActualWidth;
                         // The last section takes whatever width remains after steps - 1 full
-                        // steps. Example: 180 - 60 * 4 = -60, so this gives 0 and is raised to 1
-                        // below.
+                        // steps. Example: 45 + (180 - 45 * 4) = 45.
                         var width = control.stepSize + (actualWidth - control.stepSize * (steps - 1));
 
                         // A width of 1 keeps the image from getting a zero or negative width.
