@@ -22,13 +22,13 @@ namespace DLPConsoleWPF
             if (value != null)
             {
                 // The parameter is the size text: "Auto", a star value such as "2*" or "*", or
-                // pixels. A bare "*" leaves an empty string, which fails to parse.
+                // pixels. A bare "*" leaves an empty string, which is taken as 1-star.
                 string size = System.Convert.ToString(parameter);
                 if (size.Contains("Auto")) return new GridLength(1, GridUnitType.Auto);
                 if (size.Contains("*"))
                 {
                     size = size.Replace("*", "");
-                    return new GridLength(Double.Parse(size), GridUnitType.Star);
+                    return new GridLength(String.IsNullOrWhiteSpace(size) ? 1 : Double.Parse(size), GridUnitType.Star);
                 }
                 // The pixel branch parses the value as an integer, so "1.5" throws.
                 return new GridLength(int.Parse(parameter.ToString()), GridUnitType.Pixel);
