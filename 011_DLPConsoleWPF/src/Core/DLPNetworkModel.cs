@@ -220,7 +220,7 @@ namespace DLPConsoleWPF.Core
         private Dictionary<string, RefreshSharesObj> _refreshSharesProgress;
 
         /// <summary>
-        /// Clears the found handlers and nulls _scanner. The start loop in
+        /// Clears the found and finished handlers and nulls _scanner. The start loop in
         /// RefreshSharesForSelectedGroup checks for null and stops starting further hosts.
         /// </summary>
         private void CancelRefreshSharesForSelectedGroup()
@@ -229,6 +229,7 @@ namespace DLPConsoleWPF.Core
             {
                 _scanner.OnServerFound = null;
                 _scanner.OnShareFound = null;
+                _scanner.OnServerFinished = null;
                 _scanner = null;
             }
         }
