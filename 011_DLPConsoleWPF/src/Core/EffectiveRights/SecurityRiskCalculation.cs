@@ -152,8 +152,11 @@ namespace DLPConsoleWPF.Core.EffectiveRights
                 var object_effective_rights = SecurityRiskCalculation.CalculateEffectiveRights(objectSD.GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier)), sids);
 
 
-                foreach (var sid in sids)
+                foreach (var item in sids)
                 {
+                    var sid = item;
+                    if (sid != WellKnownSids.users && sid.EndsWith(WellKnownSids.domainUsersRid))
+                        sid = WellKnownSids.domainUsers;
                     var share_access = share_effective_rights.ContainsKey(sid) ? share_effective_rights[sid] : new MergedACE();
                     var object_access = object_effective_rights.ContainsKey(sid) ? object_effective_rights[sid] : new MergedACE();
 
