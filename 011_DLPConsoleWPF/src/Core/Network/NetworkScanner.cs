@@ -202,6 +202,8 @@ namespace DLPConsoleWPF.Core.Network
 
                                       string error = null;
 
+                                      try
+                                      {
                                       if (!string.IsNullOrEmpty(serverNameFull))
                                       {
 
@@ -291,7 +293,9 @@ namespace DLPConsoleWPF.Core.Network
                                           if (OnServerFinished != null)
                                               OnServerFinished(serverName, resultState, error);
                                       }
-
+                                      }
+                                      finally
+                                      {
                                       int tc = Interlocked.Decrement(ref _sharesEnumThreadCounter);
 
 
@@ -308,6 +312,7 @@ namespace DLPConsoleWPF.Core.Network
                                           {
                                               this.NotifyNetworkInvestigated();
                                           }
+                                      }
                                       }
 
                                       // A cancelled task ends in the Canceled state, so Wait in
