@@ -102,7 +102,7 @@ namespace DLPConsoleWPF.Core.Network
 					{
 						using (var impersonator = new Impersonator())
 						{
-							impersonator.Impersonate(res.lpLocalName, Login, Password);
+							impersonator.Impersonate(res.lpRemoteName, Login, Password);
 
 							var enumerator = new NetworkResourceEnumerator(res)
 								{
