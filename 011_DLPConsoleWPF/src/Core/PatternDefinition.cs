@@ -19,10 +19,12 @@ namespace DLPConsoleWPF.Core
         /// </summary>
         public PatternDefinition Clone()
         {
+            List<PatternDefinition> clonedChildren = Children == null ? null : Children.Select(c => c.Clone()).ToList();
             return new PatternDefinition
             {
                 Name = Name,
-                ChildrenIds = ChildrenIds,
+                ChildrenIds = clonedChildren == null ? ChildrenIds :
+                    (clonedChildren.Count == 0 ? null : string.Join(";", clonedChildren.Select(c => c.Id.ToString()).ToArray())),
                 Expr = Expr,
                 IsCaseInsensitive = IsCaseInsensitive,
                 IsOnlyForUseInSummaries = IsOnlyForUseInSummaries,
@@ -32,7 +34,7 @@ namespace DLPConsoleWPF.Core
                 Validator = Validator,
                 Type = Type,
                 Parent = Parent,
-                _children = Children == null ? null : Children.Select(c => c.Clone()).ToList()
+                _children = clonedChildren
             };
         }
 
