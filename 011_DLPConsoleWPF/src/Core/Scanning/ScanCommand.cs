@@ -55,6 +55,7 @@ public void Dispose()
             var scannerHost = "";
             var login = "";
             var password = "";
+            var notifyDoneDisabled = false;
             try
             {
                 // The settings are copied onto DLPScanner's static ports, so commands that read
@@ -112,8 +113,9 @@ public void Dispose()
                 Target.SetDeploymentStatus("Initiating scan task");
 
                 // Done-notifications stay off while the task is submitted and registered, and are
-                // switched back on only after a normal finish; an exception leaves them off.
+                // switched back on afterwards, whether it finishes normally or by exception.
                 _controller.Watcher.SetNotifyScannerDone(false);
+                notifyDoneDisabled = true;
 
                 var list = new StringCollection();
                 list.AddRange(LocalStoredConfig.Instance.ExcludeExtensions.ToArray());
@@ -147,6 +149,7 @@ public void Dispose()
                 }
 
                 _controller.Watcher.SetNotifyScannerDone(true);
+                notifyDoneDisabled = false;
             }
             catch (ScannerUploadException ex)
             {
@@ -199,6 +202,11 @@ public void Dispose()
                 Target.SetDeploymentStatus(String.Format("Unexpected exception: {0}", ex));
                 if (OnStartScanExecuted != null)
                     OnStartScanExecuted(Target, new StartScanningResponse(Errors.DlpErrorUnknown, Target.Share.Host.Name));
+            }
+            finally
+            {
+                if (notifyDoneDisabled)
+                    _controller.Watcher.SetNotifyScannerDone(true);
             }
         }
     }
