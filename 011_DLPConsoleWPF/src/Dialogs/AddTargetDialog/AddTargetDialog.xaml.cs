@@ -110,7 +110,9 @@ namespace DLPConsoleWPF.Dialogs.AddTargetDialog
 
         private void targetsDetailsGrid_KeyDown(object sender, KeyEventArgs e)
         {
-            // Any key, not only Space, flips the selected share's check state.
+            // Only Space flips the selected share's check state.
+            if (e.Key != Key.Space)
+                return;
             var hdvm = targetsDetailsGrid.SelectedItem as ShareDetailModel;
             if (hdvm != null)
                 hdvm.IsChecked = !hdvm.IsChecked;
