@@ -16,6 +16,7 @@ namespace DLPConsoleWPF.Dialogs.AddTargetDialog
         #region fields
         private Host _host;
         private Boolean? _isChecked;
+        private Boolean _isSelected;
         private Boolean _isExpanded;
         private HostGroupNodeModel _hostGroup;
         private ObservableCollection<ShareDetailModel> _shares;
@@ -80,16 +81,12 @@ namespace DLPConsoleWPF.Dialogs.AddTargetDialog
 
         public Boolean IsSelected
         {
-            get
-            {
-                if (_isChecked ?? false && _isChecked != null) return true;
-                else return false;
-            }
+            get { return _isSelected; }
             set
             {
-                if (_isChecked != value || _isChecked == null)
+                if (_isSelected != value)
                 {
-                    _isChecked = value;
+                    _isSelected = value;
                     NotifyPropertyChanged("IsSelected");
                     if (this.OnHostSelectionChanged != null) this.OnHostSelectionChanged(this);
                 }
