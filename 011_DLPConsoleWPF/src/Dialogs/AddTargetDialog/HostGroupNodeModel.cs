@@ -193,6 +193,13 @@ namespace DLPConsoleWPF.Dialogs.AddTargetDialog
             set
             {
                 _isChecked = value;
+                if (value.HasValue)
+                {
+                    foreach (ShareDetailModel s in Shares)
+                    {
+                        s.IsChecked = value.Value;
+                    }
+                }
                 NotifyPropertyChanged("");
             }
         }
