@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Markup;
 
 namespace DLPConsoleWPF.Dialogs
@@ -19,15 +20,16 @@ namespace DLPConsoleWPF.Dialogs
     #region Constructors
 
         /// <summary>
-        /// Both named parts bind to this control's own properties, so they ignore any inherited
-        /// data context.
+        /// Both named parts bind to this control's own properties; the content part keeps the
+        /// inherited data context for the hosted content.
         /// </summary>
         public DialogSurface()
         {
             InitializeComponent();
 
             HeaderBox.DataContext = this;
-            ContentControl.DataContext = this;
+            ContentControl.SetBinding(System.Windows.Controls.ContentControl.ContentProperty,
+                new Binding("Content") { Source = this });
 
         }
     #endregion
