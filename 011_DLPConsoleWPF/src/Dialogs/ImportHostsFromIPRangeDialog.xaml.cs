@@ -420,7 +420,7 @@ namespace DLPConsoleWPF.Dialogs
             // Update the Progress bar on the UI thread
 
             Dispatcher.BeginInvoke((Action<string>)((string s) => { ProgressText = s; }), "Calculating Addresses");
-            Dispatcher.BeginInvoke((Action<int>)((int s) => { Progress = s; }), System.Windows.Threading.DispatcherPriority.Inactive);
+            Dispatcher.BeginInvoke((Action<int>)((int s) => { Progress = s; }), System.Windows.Threading.DispatcherPriority.Normal, 0);
             Dispatcher.BeginInvoke((Action<int>)((int s) => { Total = s; }), 1000);
 
             // The counters are reset on this thread while the UI updates queued above may still be
