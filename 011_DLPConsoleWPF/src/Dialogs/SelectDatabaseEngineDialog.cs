@@ -51,7 +51,8 @@ namespace DLPConsoleWPF.Dialogs
             List<string> serversList = new List<string>();
             foreach (DataRow row in dataTable.Rows)
             {
-                serversList.Add(string.Format(@"{0}\{1}", row["ServerName"], row["InstanceName"]));
+                string instanceName = row["InstanceName"].ToString();
+                serversList.Add(string.IsNullOrEmpty(instanceName) ? row["ServerName"].ToString() : string.Format(@"{0}\{1}", row["ServerName"], instanceName));
             }
             base.Dispatcher.Invoke(new Action<List<string>>(stringsList =>
             {
