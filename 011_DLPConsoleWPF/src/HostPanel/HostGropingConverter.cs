@@ -48,10 +48,13 @@ namespace DLPConsoleWPF.HostPanel
                 }
 
                 IEnumerable<object> others = values[2] as IEnumerable<object>;
-                // Throws if the third value is null or does not implement IEnumerable<object>.
-                foreach (object o in others)
+                // Skipped if the third value is null or does not implement IEnumerable<object>.
+                if (others != null)
                 {
-                    c.Add(o);
+                    foreach (object o in others)
+                    {
+                        c.Add(o);
+                    }
                 }
             }
             return c;
