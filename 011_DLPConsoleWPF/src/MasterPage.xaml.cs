@@ -832,9 +832,9 @@ namespace DLPConsoleWPF {
                     if( System.IO.File.Exists( filePath ) ) {
                         var textRange = new TextRange( helpText.Document.ContentStart, helpText.Document.ContentEnd );
 
-                        // The path was just checked with File.Exists, so OpenOrCreate normally
-                        // opens the existing file.
-                        using( var fileStream = new System.IO.FileStream( filePath, FileMode.OpenOrCreate ) ) {
+                        // The path was just checked with File.Exists, so Open normally
+                        // finds the existing file, which is opened for reading only.
+                        using( var fileStream = new System.IO.FileStream( filePath, FileMode.Open, FileAccess.Read ) ) {
                             textRange.Load( fileStream, DataFormats.Rtf );
                         }
                     }
