@@ -254,13 +254,14 @@ namespace DLPConsoleWPF.ScansPanel {
         /// the database.
         /// </summary>
         private bool ValidateEditName(ScanViewModel scanVM, bool existingScan) {
-            if (existingScan && (scanVM.Name == scanVM.EditName)) {
+            var editName = scanVM.EditName.Trim();
+            if (existingScan && (scanVM.Name == editName)) {
                 return true;
             }
 
             Scan origScan;
             lock (DLPDbContext.Instance.DbLock) {
-                origScan = DLPDbContext.Instance.Scans.FirstOrDefault(s => s.Name == scanVM.EditName);
+                origScan = DLPDbContext.Instance.Scans.FirstOrDefault(s => s.Name == editName);
             }
             return origScan == null;
         }
