@@ -77,11 +77,10 @@ namespace DLPConsoleWPF.ScansPanel
             // The bubble is closed first, so it does not stay over the control once the add action
             // runs. The name passed must match the Popup's x:Name.
             DLPBubblesEngine.Instance.CloseBubble("ScanPlusButtonBubble");
-            (AddCommand as RoutedCommand).Execute("-", CommandTarget);
-            // AddCommand is invoked twice: once as a RoutedCommand with "-" against CommandTarget,
-            // then directly with "+". The cast assumes AddCommand is a RoutedCommand and
+            (AddCommand as RoutedCommand).Execute("+", CommandTarget);
+            // AddCommand is invoked once, as a RoutedCommand with "+" against CommandTarget.
+            // The cast assumes AddCommand is a RoutedCommand and
             // AddCommand is not null.
-            AddCommand.Execute("+");
         }
 
         private void OnMinusMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
