@@ -448,7 +448,7 @@ namespace DLPConsoleWPF.Screens
                 List<object> list = objects.ToList<object>();
                 foreach (FileTypeExtension o in list)
                 {
-                    if (o != ExcludeExtension)
+                    if (o != null && o.IsNameEditable)
                         _elements.Remove(o);
                 }
             }
