@@ -35,6 +35,12 @@ namespace DLPConsoleWPF.Screens
                         NotifyPropertyChanged("IsDefault");
                         NotifyPropertyChanged("IsCustom");
                     }
+                    else if (_isDefault)
+                    {
+                        _isDefault = false;
+                        NotifyPropertyChanged("IsDefault");
+                        NotifyPropertyChanged("IsCustom");
+                    }
                     toRefresh = false;
                 }
                 return _login;
