@@ -101,7 +101,7 @@ namespace DLPConsoleWPF.Screens.ScanStatus
             // makes bindings pick it up.
             _targets = new ObservableCollection<TargetStatusViewModel>();
             foreach (var t in scan.Targets)
-                _targets.Add(new TargetStatusViewModel(t, _targets) { IsExpanded = cachedExpanded.Contains(t.Share.Host.Name) });
+                _targets.Add(new TargetStatusViewModel(t, _targets) { IsExpanded = t.Share != null && t.Share.Host != null && cachedExpanded.Contains(t.Share.Host.Name) });
 
             NotifyPropertyChanged("Targets");
         }
