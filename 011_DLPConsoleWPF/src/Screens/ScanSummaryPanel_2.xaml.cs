@@ -93,8 +93,11 @@ namespace DLPConsoleWPF.Screens
             LineChartControl.Palette.Clear();
             for (int i = 0; i < paletteSize; i++)
             {
-                LineChartControl.Palette.Add(paletteElementBackup);
-                LineChartControl.Palette[i]["DataPointStyle"] = GetNewDataPointStyle(PaletteHelper.GetColor(i));
+                ResourceDictionary entry = new ResourceDictionary();
+                foreach (object key in paletteElementBackup.Keys)
+                    entry[key] = paletteElementBackup[key];
+                entry["DataPointStyle"] = GetNewDataPointStyle(PaletteHelper.GetColor(i));
+                LineChartControl.Palette.Add(entry);
             }
         }
 
