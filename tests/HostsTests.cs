@@ -59,12 +59,14 @@ namespace DLP.Tests
             var everyoneDenied = Acl((Everyone, FileSystemRights.ReadData, AccessControlType.Deny),
                                      (Everyone, FileSystemRights.Read, AccessControlType.Allow));
             var adminsOnly = Acl((Admins, FileSystemRights.FullControl, AccessControlType.Allow));
+            var domainUsersRead = Acl(("S-1-5-21-1-2-3-545", FileSystemRights.Read, AccessControlType.Allow));
 
             Assert.Equal(RiskSeverity.High, Rate(everyoneFull, everyoneRead));
             // Users read the folder and inherit the share's Everyone grant: medium.
             Assert.Equal(RiskSeverity.Medium, Rate(everyoneFull, usersRead));
             Assert.Equal(RiskSeverity.Low, Rate(everyoneFull, everyoneDenied));
             Assert.Equal(RiskSeverity.Low, Rate(everyoneFull, adminsOnly));
+            Assert.Equal(RiskSeverity.Medium, Rate(domainUsersRead, domainUsersRead));
             // One side alone decides when the other has no descriptor; none at all is unprotected.
             Assert.Equal(RiskSeverity.High, Rate(null, everyoneRead));
             Assert.Equal(RiskSeverity.Medium, Rate(usersRead, null));

@@ -60,6 +60,10 @@ namespace DLP.Tests
             var back = new NetAppFilerCollection();
             back.SetConfig(PelsaVel.Parse(c.GetConfig().ToXml()));
             RemoteServer s = back.Members[0];
+            var held = back.Members;
+            var copy = (NetAppFilerCollection)back.Clone();
+            held.Add(new RemoteServer());
+            Assert.Single(copy.Members);
             Assert.Equal(RegistrationFilterTags.kNetAppFilerIndex, back.CollectionType);
             Assert.Equal(new object[] { server.IdGuid, "filer", "10.0.0.5", "u", null, "agent", 60, 2 },
                 new object[] { s.IdGuid, s.ServerName, s.IpAddress, s.Username, s.Password, s.TargetAgentName, s.Interval, s.KeyId });
@@ -68,6 +72,17 @@ namespace DLP.Tests
             filter.IncludeList[server.IdGuid] = server;
             var sent = (PelsaVelDict)((PelsaVelDict)filter.GetConfig()["includeList"])[server.IdGuid.ToString("B")];
             Assert.Equal(2, sent[RegistrationFilterTags.kKeyId]);
+        }
+
+        [Fact]
+        public void NewSetsKeepWhatIsAdded()
+        {
+            var rights = new EffRightsConfigSet();
+            rights.Add(Guid.NewGuid(), new EffRightsConfig());
+            Assert.Equal(1, rights.Count);
+            var policies = new AgentPolicySet();
+            policies.Add(1, new AgentPolicy());
+            Assert.Equal(1, policies.Count);
         }
 
         [Fact]

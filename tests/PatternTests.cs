@@ -72,6 +72,12 @@ namespace DLP.Tests
         }
 
         [Fact]
+        public void AKeywordThatIsALoneQuoteDoesNotStopTheOthers()
+        {
+            Assert.Equal(new[] { "CONFIDENTIAL" }, Found(Matcher("re2", 0, Def(Types.Keyword, "confidential, \"")), Text));
+        }
+
+        [Fact]
         public void LuhnDropsNumbersThatFailTheCheck()
         {
             Assert.Equal(2, Found(Matcher("pcre", 1, Def(Types.Regex, Card)), Text).Count);
