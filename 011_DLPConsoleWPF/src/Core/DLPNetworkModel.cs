@@ -1,454 +1,551 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations.Schema;
-using System.Data.Entity;
-using System.Data.Entity.Infrastructure;
 using System.Linq;
-using System.Windows;
-using DLP;
-using DLP.Network.ShareEnumerator;
-using DLPConsoleWPF.Core.Network;
-using DLPConsoleWPF.Dialogs;
-using DLPCommon;
+using System.Windows.Threading;
 
 namespace DLPConsoleWPF.Core
 {
     /// <summary>
-    /// Persisted host group. Scan credentials and scan mode can defer to the all-hosts group, which
-    /// in turn can defer to application settings.
+    /// Deriving from DispatcherObject binds the singleton to the thread that first touches
+    /// Instance. Notifications are marshalled onto that thread.
     /// </summary>
-    [Table("HostGroup")]
-    public class HostGroup
+    public class DLPNetworkModel : DispatcherObject
     {
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
+        #region Events
 
+        public event OnHostAddedToGroupHandler OnHostAddedToGroup;
+        public event OnHostUpdatedHandler OnHostUpdated;
+        public event OnHostRemovedFromGroupHandler OnHostRemovedFromGroup;
+
+        public event OnGroupAddedHandler OnGroupAdded;
+        public event OnGroupRemovedHandler OnGroupRemoved;
+
+        public event OnBeginTransactionHandler OnBeginTransaction;
+        public event OnEndTransactionHandler OnEndTransaction;
+
+        public event OnGroupUpdatedHandler OnGroupUpdated;
+
+        public event OnHostStateChangedHandler OnHostStateChanged;
+
+
+        public event OnHostChangedHandler OnHostChanged;
+        public event OnGroupChangedHandler OnGroupChanged;
+
+        #endregion
+
+        #region Delegates
+
+        public delegate void OnHostAddedToGroupHandler(HostGroup group, Host host);
+
+        public delegate void OnHostUpdatedHandler(Host host);
+
+        public delegate void OnHostRemovedFromGroupHandler(HostGroup group, Host host);
+
+        public delegate void OnGroupAddedHandler(HostGroup group);
+
+        public delegate void OnGroupRemovedHandler(HostGroup group);
+
+        public delegate void OnBeginTransactionHandler();
+
+        public delegate void OnEndTransactionHandler();
+
+        public delegate void OnGroupUpdatedHandler(HostGroup group);
+
+        public delegate void OnHostStateChangedHandler(HostStates oldHostState, HostStates newHostState);
+
+        public delegate void OnHostChangedHandler(Host host);
+
+        public delegate void OnGroupChangedHandler(HostGroup group);
+
+        #endregion
+
+        private readonly List<HostGroup> _hostGroups = new List<HostGroup>();
         /// <summary>
-        /// Per-host progress for one share refresh, keyed by host name in _refreshSharesProgress.
+        /// The fixed id lets Initialize and Load recognise the All Hosts group across runs.
         /// </summary>
-        class RefreshSharesObj
+        private HostGroup _allHostsGroup = new HostGroup("All Hosts")
+                                               {
+                                                   Id = new Guid("A2F50C5D-B417-4122-8A3F-895761FEAAC0"),
+                                                   ScanMode = 0,
+                                                   IsDefaultScanCredentials = 0
+                                               };
+
+        private static readonly DLPNetworkModel _instance = new DLPNetworkModel();
+
+        private DLPNetworkModel()
         {
-            public bool IsFinished { get; set; }
-            public List<Share> Shares { get; set; }
         }
 
-        public event OnGroupNameChanged OnGroupNameChanged;
-
-        /// <summary>
-        /// Chains to the parameterless constructor so the new Guid and the default scan settings
-        /// are applied before the name is set.
-        /// </summary>
-        public HostGroup(string groupName) : this()
+        public static DLPNetworkModel Instance
         {
-            Name = groupName;
-        }
-
-        private readonly List<Host> _hosts = new List<Host>();
-
-        public HostGroup()
-        {
-            // A fresh Guid per instance, so a group created in code has an Id before it is saved.
-            Id = Guid.NewGuid();
-            // New groups start in SmbWin32 mode rather than GlobalScanMode, so they do not follow
-            // the all-hosts group's mode until changed.
-            ScanMode = (long) CredentialScanMode.SmbWin32;
-            // New groups start on default credentials, so GetUser and GetPassword ignore Login and
-            // Password until this flag changes.
-            IsDefaultScanCredentials = 1;
-        }
-
-        public virtual List<Host> Hosts
-        {
-            get { return _hosts; }
-        }
-
-        public Guid Id { get; set; }
-        public string Name { get; set; }
-
-        [Column("ScanUser")]
-        public string Login { get; set; }
-
-        /// <summary>
-        /// Holds the encrypted form. ScanPassword exposes it as stored, and Password encrypts and
-        /// decrypts around it.
-        /// </summary>
-        private string password;
-
-        /// <summary>
-        /// Mapped to the ScanPassword column, so the database only receives what Password's setter
-        /// produced through DLPCrypter.Encrypt.
-        /// </summary>
-        [Column("ScanPassword")]
-        public virtual string ScanPassword {
-            get { return password; }
-            set { password = value; }
+            get { return _instance; }
         }
 
         /// <summary>
-        /// Not mapped, so the clear-text value never reaches the database through this property.
+        /// Must run before Load and before any group or host operation, because those rely on the
+        /// All Hosts instance it sets. When a saved All Hosts group exists it replaces the
+        /// in-memory default, so the rest of the model uses the tracked entity.
         /// </summary>
-        [NotMapped]
-        public string Password
+        public void Initialize()
         {
-            get { return DLPCrypter.TryDecrypt(password); }
-            set { password = DLPCrypter.Encrypt(value); }
-        }
-
-        public long ScanMode { get; set; }
-        public long IsDefaultScanCredentials { get; set; }
-
-        public long IsAssessShareRisk { get; set; }
-        public long IsProfileShareContent { get; set; }
-
-        /// <summary>
-        /// Sets the Name property of this class and calls the OnGroupNameChanged event
-        /// </summary>
-        /// <param name="input">The new name for the host group</param>
-        public void Rename(string input)
-        {
-            // Renaming to the same name neither saves nor raises OnGroupNameChanged.
-            if (Name != input)
+            var savedHostGroup =
+                DLPDbContext.Instance.HostGroups.FirstOrDefault(g => g.Id == _allHostsGroup.Id);
+            if (savedHostGroup == null)
             {
-                Name = input;
-                // The shared context is used from more than one place, so SaveChanges runs under
-                // DbLock. The event is raised only after the save returns.
-                lock (DLPDbContext.Instance.DbLock)
+                _hostGroups.Add(_allHostsGroup);
+                DLPDbContext.Instance.HostGroups.Add(_allHostsGroup);
+                DLPDbContext.Instance.SaveChanges();
+            }
+            else
+            {
+                _allHostsGroup = savedHostGroup;
+                _hostGroups.Add(savedHostGroup);
+            }
+        }
+
+        public List<HostGroup> HostGroups
+        {
+            get { return _hostGroups; }
+        }
+
+        public HostGroup AllHostsGroup
+        {
+            get { return _allHostsGroup; }
+        }
+
+        /// <summary>
+        /// Each Notify method runs its handlers directly on the dispatcher thread and otherwise
+        /// blocks in Dispatcher.Invoke until they finish there. A caller on another thread that
+        /// holds DbLock keeps holding it while the UI handlers run.
+        /// </summary>
+        public void NotifyHostUpdated(Host host)
+        {
+            if (OnHostUpdated != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnHostUpdated(host);
+                else
+                    Dispatcher.Invoke(OnHostUpdated, host);
+            }
+        }
+
+        public void NotifyGroupUpdated(HostGroup group)
+        {
+            if (OnGroupUpdated != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnGroupUpdated(group);
+                else
+                    Dispatcher.Invoke(OnGroupUpdated, group);
+            }
+        }
+
+        public void NotifyGroupAdded(HostGroup group)
+        {
+            if (OnGroupAdded != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnGroupAdded(group);
+                else
+                    Dispatcher.Invoke(OnGroupAdded, group);
+            }
+        }
+
+        public void NotifyGroupRemoved(HostGroup group)
+        {
+            if (OnGroupRemoved != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnGroupRemoved(group);
+                else
+                    Dispatcher.Invoke(OnGroupRemoved, group);
+            }            
+        }
+
+        public void NotifyHostAddedToGroup(HostGroup group, Host host)
+        {
+            if (OnHostAddedToGroup != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnHostAddedToGroup(group, host);
+                else
+                    Dispatcher.Invoke(OnHostAddedToGroup, group, host);
+            }            
+        }
+
+        public void NotifyHostRemovedFromGroup(HostGroup group, Host host)
+        {
+            if (OnHostRemovedFromGroup != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnHostRemovedFromGroup(group, host);
+                else
+                    Dispatcher.Invoke(OnHostRemovedFromGroup, group, host);
+            }
+        }
+
+        public void NotifyHostChanged(Host host)
+        {
+            if (OnHostChanged != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnHostChanged(host);
+                else
+                    Dispatcher.Invoke(OnHostChanged, host);
+            }
+        }
+
+        public void NotifyGroupChanged(HostGroup group)
+        {
+            if (OnGroupChanged != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnGroupChanged(group);
+                else
+                    Dispatcher.Invoke(OnGroupChanged, group);
+            }
+        }
+
+        public void NotifyOnBeforeTransaction()
+        {
+            if (OnBeginTransaction != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnBeginTransaction();
+                else
+                    Dispatcher.Invoke(OnBeginTransaction);
+            }           
+        }
+
+        public void NotifyOnAfterTransaction()
+        {
+            if (OnEndTransaction != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnEndTransaction();
+                else
+                    Dispatcher.Invoke(OnEndTransaction);
+            }            
+        }
+
+        public void NotifyHostStateChanged(HostStates oldHostState, HostStates newHostState)
+        {
+            if (OnHostStateChanged != null)
+            {
+                if (Dispatcher.CheckAccess())
+                    OnHostStateChanged(oldHostState, newHostState);
+                else
+                    Dispatcher.Invoke(OnHostStateChanged, oldHostState, newHostState);
+            }            
+        }
+
+        public Transaction Transaction()
+        {
+            return new Transaction(this);
+        }
+
+        /// <summary>
+        /// Does nothing when the state is unchanged, so listeners only hear about real transitions.
+        /// The old state is captured before the host is changed, so the notification carries both
+        /// values.
+        /// </summary>
+        public void UpdateHostState(Host host, HostStates state)
+        {
+            if (host.HostState != state)
+            {
+                logger.Debug("#CRITICAL UI SLOWDOWN 1# UpdateHostState()=> host = {0}, state = {1}", host.Name, state);
+                var oldHostState = host.HostState;
+                host.SetHostStateWithAdditionalCheck(state);
+                NotifyHostStateChanged(oldHostState, state);
+            }
+        }
+
+        public HostGroup GetGroup(string name)
+        {
+            return _hostGroups.FirstOrDefault(x =>
+                                          name.Equals(x.Name, StringComparison.CurrentCultureIgnoreCase));
+        }
+
+        /// <summary>
+        /// Returns the id of the existing group when one with the same name, ignoring case, is
+        /// already present, so repeated calls don't create duplicates.
+        /// </summary>
+        public Guid AddGroup(string name)
+        {
+            lock (DLPDbContext.Instance.DbLock)
+            {
+                var hostGroup = _hostGroups.Find(g => g.Name.Equals(name, StringComparison.CurrentCultureIgnoreCase));
+                if (hostGroup == null)
                 {
-                    DLPDbContext.Instance.SaveChanges();
+                    hostGroup = new HostGroup(name);
+                    AddGroupInternal(hostGroup);
                 }
-                if (OnGroupNameChanged != null)
+
+                return hostGroup.Id;
+            }
+        }
+
+        public void RemoveGroup(Guid groupId, bool deleteHosts)
+        {
+            lock (DLPDbContext.Instance.DbLock)
+            {
+                var group = _hostGroups.Find(g => g.Id == groupId);
+                if (group != null)
                 {
-                    OnGroupNameChanged();
+                    // Hosts are removed from every other group, including All Hosts, but not from
+                    // the group being deleted; that group goes away as a whole in
+                    // RemoveGroupInternal.
+                    if (deleteHosts)
+                    {
+                        foreach (var host in group.Hosts)
+                        {
+                            foreach (var g in _hostGroups)
+                            {
+                                if (g.Id != groupId)
+                                {
+                                    RemoveHostInternal(g, host);
+                                }
+                            }
+                        }
+                    }
+                    RemoveGroupInternal(group);
                 }
             }
         }
 
         /// <summary>
-        /// Get the user for this host group, either it's used the host groups credentials or that of the all host group.
+        /// Only hosts already in All Hosts are used; an unknown name is ignored.
         /// </summary>
-        /// <returns>a username</returns>
-        public string GetUser()
+        public void AddOrUpdateHost(string groupName, string host)
         {
-            // Resolution order: this group's own Login, then the all-hosts group's Login, then the
-            // DefaultLogin setting. The all-hosts group never defers to itself.
-            if (this.IsDefaultScanCredentials == (long)HostGroupStateIsDefaultScanCredentials.UseDefaultCredentials)
+            var foundHost = _allHostsGroup.Hosts.FirstOrDefault(x =>
+                                                                x.Name.Equals(host, StringComparison.CurrentCultureIgnoreCase));
+            if (foundHost != null)
+                AddOrUpdateHost(groupName, foundHost);
+        }
+
+        public void AddOrUpdateHost(string groupName, Host host)
+        {
+            // GetGroup returns null for an unknown name, and then reading Id throws.
+            AddOrUpdateHost(GetGroup(groupName).Id, host);
+        }
+
+        public void AddOrUpdateHost(Guid groupId, string host)
+        {
+            var foundHost = _allHostsGroup.Hosts.FirstOrDefault(x =>
+                                                                x.Name.Equals(host, StringComparison.CurrentCultureIgnoreCase));
+            if (foundHost != null)
+                AddOrUpdateHost(groupId, foundHost);
+        }
+
+        /// <summary>
+        /// All changes to groups, hosts and the database context are serialised on DbLock. An
+        /// unknown group id is ignored. A host with the same name in the group is updated in place
+        /// rather than added a second time.
+        /// </summary>
+        public void AddOrUpdateHost(Guid groupId, Host host)
+        {
+            lock (DLPDbContext.Instance.DbLock)
             {
-                if(this == DLPNetworkModel.Instance.AllHostsGroup)
+                var group = _hostGroups.Find(g => g.Id == groupId);
+                if (group != null)
                 {
-                    return DLPConsoleWPF.Properties.Settings.Default.DefaultLogin;
-                }
-                else
-                {
-                    if(DLPNetworkModel.Instance.AllHostsGroup.IsDefaultScanCredentials == (long)HostGroupStateIsDefaultScanCredentials.UseDefaultCredentials)
+                    var existingHost = group.Hosts.Find(h => h.Name.Equals(host.Name, StringComparison.CurrentCultureIgnoreCase));
+                    if (existingHost != null)
                     {
-                        return DLPConsoleWPF.Properties.Settings.Default.DefaultLogin;
+                        UpdateHostInternal(existingHost, host);
                     }
                     else
                     {
-                        return DLPNetworkModel.Instance.AllHostsGroup.Login;
+                        AddHostToGroupInternal(group, host);
                     }
                 }
             }
-            else
+        }
+
+        public void RemoveHost(string host)
+        {
+            lock (DLPDbContext.Instance.DbLock)
             {
-                return this.Login;
+                HostGroups.ForEach(g => RemoveHostInternal(g, host));
             }
         }
 
-        public string GetPassword()
+        public void RemoveHost(Guid? groupId, Host host)
         {
-            // Same resolution order as GetUser. Values from settings are stored encrypted and
-            // decrypted here. The all-hosts group's Password property decrypts its own value.
-            if (this.IsDefaultScanCredentials == (long)HostGroupStateIsDefaultScanCredentials.UseDefaultCredentials)
-            {
-                if (this == DLPNetworkModel.Instance.AllHostsGroup)
-                {
-                    return DLPCrypter.TryDecrypt(DLPConsoleWPF.Properties.Settings.Default.DefaultPassword);
-                }
-                else
-                {
-                    if (DLPNetworkModel.Instance.AllHostsGroup.IsDefaultScanCredentials == (long)HostGroupStateIsDefaultScanCredentials.UseDefaultCredentials)
-                    {
-                        return DLPCrypter.TryDecrypt(DLPConsoleWPF.Properties.Settings.Default.DefaultPassword);
-                    }
-                    else
-                    {
-                        return DLPNetworkModel.Instance.AllHostsGroup.Password;
-                    }
-                }
-            }
-            else
-            {
-                return this.Password;
-            }
-        }
-
-        public long GetScanMode()
-        {
-            // Only one level of inheritance. If the all-hosts group itself holds GlobalScanMode,
-            // that value is returned unchanged.
-            if (this.ScanMode != (long)CredentialScanMode.GlobalScanMode)
-            {
-                return this.ScanMode;
-            }
-            else
-            {
-                return DLPNetworkModel.Instance.AllHostsGroup.ScanMode;
-            }
-        }
-
-        /// <summary>
-        /// Gets the default scan mode if there is no scan mode specified for this host.
-        /// </summary>
-        /// <param name="inheritedFrom">The host group from which the default is inherited (null if not the all hosts group)</param>
-        /// <returns>The scan mode specified by the all hosts group or the registry if the all hosts group is being returned.</returns>
-        public long GetDefaultScanMode(out HostGroup inheritedFrom)
-        {
-            inheritedFrom = null;
-            // inheritedFrom stays null for the all-hosts group. The return value is its ScanMode
-            // either way.
-            if (this != DLPNetworkModel.Instance.AllHostsGroup)
-            {
-                inheritedFrom = DLPNetworkModel.Instance.AllHostsGroup;
-            }
-            return DLPNetworkModel.Instance.AllHostsGroup.ScanMode;
-        }
-        #region refresh shares for host group
-
-        private NetworkScanner _scanner;
-        private MessageDialog _refreshSharesForSelectedGroupDialog;
-        private Dictionary<string, RefreshSharesObj> _refreshSharesProgress;
-
-        /// <summary>
-        /// Clears the found and finished handlers and nulls _scanner. The start loop in
-        /// RefreshSharesForSelectedGroup checks for null and stops starting further hosts.
-        /// </summary>
-        private void CancelRefreshSharesForSelectedGroup()
-        {
-            if (_scanner != null)
-            {
-                _scanner.OnServerFound = null;
-                _scanner.OnShareFound = null;
-                _scanner.OnServerFinished = null;
-                _scanner = null;
-            }
-        }
-
-        public void RefreshSharesForSelectedGroup()
-        {
-            // An empty group returns without creating a scanner or showing a dialog.
-            if (Hosts.Count < 1)
+            if (host == null)
             {
                 return;
             }
 
-            // One busy host blocks the refresh for the whole group, and only the first busy host
-            // is reported.
-            foreach (var h in Hosts)
+            lock (DLPDbContext.Instance.DbLock)
             {
-                var isScanningActive = h.IsScanningActive();
-                if (isScanningActive || h.IsProfilingActive())
+                if (!groupId.HasValue)
                 {
-                    var dialog = new MessageDialog()
-                                     {
-                                         Title = isScanningActive
-                                                    ? "Host inside group is being scanned"
-                                                    : "Host inside group is being profiled",
-                                         Kind = MessageDialog.DialogKind.dkOK,
-                                         Prompt = "Can't refresh shares"
-                                     };
-                    dialog.ShowDialog();
-                    return;
+                    HostGroups.ForEach(g => RemoveHostInternal(g, host));
+                }
+                else
+                {
+                    var group = HostGroups.Find(g => g.Id == groupId);
+                    if (group != null)
+                    {
+                        RemoveHostInternal(group, host);
+                    }
+                }
+
+                // The database row is deleted only when the host is no longer in All Hosts.
+                // Removing it from a named group only drops the membership.
+                var existingHost = AllHostsGroup.Hosts.FirstOrDefault(h => h.Id == host.Id);
+                if (existingHost == null)
+                {
+                    DLPDbContext.Instance.Hosts.Remove(host);
+                    DLPDbContext.Instance.SaveChanges();
                 }
             }
-
-            // Recreated on every refresh, so counts never carry over from an earlier run.
-            _refreshSharesProgress = new Dictionary<string, RefreshSharesObj>();
-
-            _scanner = new NetworkScanner();
-
-            _scanner.OnServerFinished += delegate(string server, HostStates hostState, string error)
-                                             {
-                                                 // Hosts are looked up in the all-hosts group by
-                                                 // name, not in this group. Results for names not
-                                                 // found there are dropped.
-                                                 var curHost = DLPNetworkModel.Instance.AllHostsGroup.Hosts.
-                                                     FirstOrDefault(h => h.Name == server);
-                                                 if (curHost == null)
-                                                 {
-                                                     return;
-                                                 }
-
-                                                 logger.Debug("#CRITICAL UI SLOWDOWN 5# OnServerFinished()=> host = {0}, error = {1}", curHost.Name, (error == null) ? "" : error);
-
-                                                 // Set on the scanner's callback thread, before the
-                                                 // hop to the dialog's thread.
-                                                 curHost.HostState = hostState;
-
-                                                 // Progress entries and share lists are only touched
-                                                 // on the dialog's dispatcher thread. Invoke blocks
-                                                 // the scanner callback until the update is done.
-                                                 _refreshSharesForSelectedGroupDialog.Dispatcher.Invoke(
-                                                     new Action<Host>(
-                                                         h =>
-                                                             {
-                                                                 // Expects an entry for this host name, which exists
-                                                                 // only for hosts of this group added by the start
-                                                                 // loop.
-                                                                 _refreshSharesProgress[h.Name].IsFinished = true;
-
-                                                                 // Replaces the host's shares with those collected
-                                                                 // during this run.
-                                                                 h.UpdateShares((_refreshSharesProgress[h.Name].Shares));     //#CRITICAL
-
-                                                                 _refreshSharesForSelectedGroupDialog.Title =
-                                                                     string.Format(
-                                                                         "Hosts finished: {0}/{1}",
-                                                                         _refreshSharesProgress.Values.Count(
-                                                                             o => o.IsFinished),
-                                                                         _refreshSharesProgress.Count);
-
-                                                                 // The dialog closes only once every started host has
-                                                                 // finished, which ends the modal ShowDialog below.
-                                                                 if (
-                                                                   !(
-                                                                     _refreshSharesProgress.Values.Any(
-                                                                         o => !o.IsFinished)))
-                                                                 {
-                                                                     _refreshSharesForSelectedGroupDialog.Close();
-                                                                 }
-                                                             }), curHost);
-                                             };
-
-            // Each share is rated as soon as it is found, on the scanner's thread. Only the list
-            // append is marshalled.
-            _scanner.OnShareFound += delegate(string server, DLP.Network.ShareEnumerator.Share share)
-                                         {
-                                             var curHost = DLPNetworkModel.Instance.AllHostsGroup.Hosts.
-                                                 FirstOrDefault(h => h.Name == server);
-                                             if (curHost == null)
-                                             {
-                                                 return;
-                                             }
-
-                                             var accessRisk =
-                                                 EffectiveRights.SecurityRiskCalculation.
-                                                     CalculateSecurityRisk(share.NetName,
-                                                                           share.ShareSD, share.ShareSDResolved,
-                                                                           share.ObjectSD,share.ObjectSDResolved, share.ShareType);
-
-                                             // Shares of type Special are flagged as
-                                             // administrative.
-                                             var newShareModel = new Share
-                                                                     {
-                                                                         Name =
-                                                                             share.
-                                                                             NetName,
-                                                                         AccessRisk =
-                                                                             (int)
-                                                                             accessRisk,
-                                                                         IsAdministrative =
-                                                                             share.
-                                                                             ShareType ==
-                                                                             ShareType.
-                                                                                 Special,
-                                                                         Host =
-                                                                             curHost
-                                                                     };
-
-                                             _refreshSharesForSelectedGroupDialog.Dispatcher.Invoke(
-                                                 new Action<Share>(s => _refreshSharesProgress[s.Host.Name].Shares.Add(s)), newShareModel);
-                                         };
-
-
-
-            // Built before any host is registered, so the initial title reads 0/0 until the first
-            // host finishes.
-            _refreshSharesForSelectedGroupDialog = new MessageDialog
-                                                              {
-                                                                  MinWidth = 300,
-                                                                  Title =
-                                                                      string.Format(
-                                                                          "Hosts finished: {0}/{1}",
-                                                                          _refreshSharesProgress.Values.Count(
-                                                                              o => o.IsFinished),
-                                                                          _refreshSharesProgress.Count),
-                                                                  Kind = MessageDialog.DialogKind.dkCancel,
-                                                                  ContentControl =
-                                                                      new Spinner
-                                                                          {
-                                                                              IsAnimated = true,
-                                                                              Margin =
-                                                                                  new Thickness
-                                                                                      (10, 0, 0, 0)
-                                                                          },
-                                                                  OnCancel = () =>
-                                                                                 {
-                                                                                     CancelRefreshSharesForSelectedGroup
-                                                                                         ();
-                                                                                 }
-                                                              };
-
-            foreach (var host in Hosts)
-            {
-                // Dictionary.Add throws on a repeated key, so host names must be unique within the
-                // group. Each entry is registered before its scan starts, so a fast callback finds
-                // it.
-                _refreshSharesProgress.Add(host.Name,
-                                           new RefreshSharesObj
-                                               {
-                                                   IsFinished = false,
-                                                   Shares =
-                                                       new List<Share>
-                                                           ()
-                                               });
-
-                // Checked before and after each start, because a cancel nulls _scanner.
-                if (_scanner == null)
-                {
-                    break;
-                }
-
-                // Credentials are resolved per host through GetUser and GetPassword.
-                _scanner.InvestigateSingleServer(host.GetUser(), host.GetPassword(), host.Name);
-
-                if (_scanner == null)
-                {
-                    break;
-                }
-            }
-
-            // Enlarges the spinner threefold. This is done after the loop, just before the modal
-            // ShowDialog.
-            _refreshSharesForSelectedGroupDialog.ContentControl.RenderTransform =
-                new System.Windows.Media.ScaleTransform(3, 3);
-            _refreshSharesForSelectedGroupDialog.ShowDialog();
         }
 
-        #endregion
-    }
-
-    /// <summary>
-    ///     Class to control database transactions, syncing object tree and raising events
-    /// </summary>
-    public class Transaction : IDisposable
-    {
         /// <summary>
-        /// Brackets a unit of work. Construction raises the before-notification and Dispose the
-        /// after-notification, so use it in a using block to keep the two paired.
+        /// Every host in a named group must also be in All Hosts. If All Hosts already holds a host
+        /// with that name, its state and shares are updated from the incoming host, and that
+        /// existing instance is the one linked to the group, so both groups share one object.
         /// </summary>
-        private readonly DLPNetworkModel _model;
-
-        public Transaction(DLPNetworkModel model)
+        private void AddHostToGroupInternal(HostGroup group, Host host)
         {
-            _model = model;
-            _model.NotifyOnBeforeTransaction();
+            if (group != AllHostsGroup)
+            {
+                var existingHostInAll = AllHostsGroup.Hosts.Find(h => h.Name.Equals(host.Name, StringComparison.CurrentCultureIgnoreCase));
+                if (existingHostInAll == null)
+                {
+                    AllHostsGroup.Hosts.Add(host);
+                    NotifyHostAddedToGroup(AllHostsGroup, host);
+                }
+                else
+                {
+                    UpdateHostInternal(existingHostInAll, host);
+                    host = existingHostInAll;
+                }
+            }
+
+            // The link is set on both sides before saving, and the added notification is raised
+            // only after SaveChanges succeeds.
+            host.HostGroups.Add(group);
+            group.Hosts.Add(host);
+            DLPDbContext.Instance.SaveChanges();
+            NotifyHostAddedToGroup(group, host);
         }
 
-
-        public void Dispose()
+        /// <summary>
+        /// Copies only the host state and shares; the name and id of the existing host are kept.
+        /// </summary>
+        private void UpdateHostInternal(Host existingHost, Host host)
         {
-            _model.NotifyOnAfterTransaction();
+            logger.Debug("#CRITICAL UI SLOWDOWN 2# UpdateHostInternal()=> host = {0}, state = {1}", existingHost.Name, host.HostState);
+            existingHost.SetHostStateWithAdditionalCheck(host.HostState);
+            existingHost.UpdateShares(host.Shares);
         }
+
+        /// <summary>
+        /// Hosts are matched by name, ignoring case. Nothing is saved or raised when the group
+        /// doesn't contain the host.
+        /// </summary>
+        private void RemoveHostInternal(HostGroup group, string host)
+        {
+            var h = group.Hosts.Find(
+                                 delegate(Host xhost)
+                                 {
+                                     return
+                                         xhost.Name.Equals(host, StringComparison.CurrentCultureIgnoreCase);
+                                 });
+            if (h != null)
+            {
+                group.Hosts.Remove(h);
+                DLPDbContext.Instance.SaveChanges();
+                NotifyHostRemovedFromGroup(group, h);
+            }
+        }
+
+        private void RemoveHostInternal(HostGroup group, Host host)
+        {
+            RemoveHostInternal(group, host.Name);
+        }
+
+        private void AddGroupInternal(HostGroup hostGroup)
+        {
+            _hostGroups.Add(hostGroup);
+            DLPDbContext.Instance.HostGroups.Add(hostGroup);
+            DLPDbContext.Instance.SaveChanges();
+            NotifyGroupAdded(hostGroup);
+
+        }
+
+        private void RemoveGroupInternal(HostGroup hostGroup)
+        {
+            _hostGroups.Remove(hostGroup);
+            DLPDbContext.Instance.HostGroups.Remove(hostGroup);
+            DLPDbContext.Instance.SaveChanges();
+            NotifyGroupRemoved(hostGroup);
+        }
+
+        public void Load()
+        {
+            // Groups from the database are registered before cached groups are merged, so the
+            // cache merge below finds them by name and never creates duplicates. The All Hosts
+            // group is skipped here because Initialize has already added it; its hosts are still
+            // announced.
+            foreach (var group in DLPDbContext.Instance.HostGroups)
+            {
+                if (group.Id != _allHostsGroup.Id)
+                {
+                    HostGroups.Add(group);
+                    NotifyGroupAdded(group);
+                }
+                foreach (var host in group.Hosts)
+                {
+                    foreach (var share in host.Shares)
+                    {
+                        share.LoadProfile();
+                    }
+                    NotifyHostAddedToGroup(group, host);
+                }
+            }
+
+            // Cached groups and hosts are matched by name, ignoring case in the current culture.
+            // Only hosts missing from the matching local group are added; hosts already there are
+            // left untouched, so cached state never overwrites saved state.
+            var cachedGroups = HostCache.Instance.Load();
+            foreach (var group in cachedGroups)
+            {
+                var localGroup = _hostGroups.Find(g => g.Name.Equals(group.Name, StringComparison.CurrentCultureIgnoreCase));
+                if (localGroup == null)
+                {
+                    // AddGroup returns the id of an existing group with the same name, so the
+                    // lookup that follows always finds a group.
+                    var newGroupId = AddGroup(group.Name);
+                    localGroup = _hostGroups.Find(g => g.Id == newGroupId);
+                }
+                var guid = localGroup.Id;
+
+                foreach (var host in group.Hosts)
+                {
+                    var savedHost =
+                        localGroup.Hosts.Find(h => h.Name.Equals(host.Name, StringComparison.CurrentCultureIgnoreCase));
+                    if (savedHost == null)
+                    {
+                        // Cached hosts and their shares get fresh ids, and each share is pointed
+                        // back at its host, before being handed to AddOrUpdateHost and saved as
+                        // new entities.
+                        host.Id = Guid.NewGuid();
+                        foreach (var share in host.Shares)
+                        {
+                            share.Host = host;
+                            share.Id = Guid.NewGuid();
+                        }
+                        AddOrUpdateHost(guid, host);
+                    }
+                }
+            }
+        }
+
     }
 }
