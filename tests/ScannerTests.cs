@@ -17,7 +17,7 @@ using Xunit;
 namespace DLP.Tests
 {
     /// <summary>
-    /// The scanner (002) as the console drives it: the real DLPScanner.exe as a child process for
+    /// The scanner as the console drives it: the real DLPScanner.exe as a child process for
     /// the RPC server, ScannerRpc in this process for scan tasks. Scanner.Instance is shared, so
     /// these tests run one after another, and apart from the other tests, which time threads.
     /// </summary>

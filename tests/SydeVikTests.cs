@@ -32,7 +32,7 @@ namespace DLP.Tests
             Assert.NotEmpty(cipher);
             Assert.Equal("s3cret pw" + Environment.NewLine, Run("dstring", cipher));
 
-            // 001's copy (the scanner's --dbkey, the console's password) holds the same key material.
+            // DLPCommon's copy (the scanner's --dbkey, the console's password) holds the same key material.
             AesCryptoInit.InitAc();
             Assert.Equal("s3cret pw", global::MiteVex.Common.Util.AesCrypto.Decrypt(cipher));
             Assert.Equal("k2", global::MiteVex.Common.Util.AesCrypto.Decrypt("2;" + mvutil::MiteVex.Common.Util.AesCrypto.Encrypt(2, "k2")));

@@ -1,4 +1,4 @@
-// Stand-in for the native document-filter engine behind 004 (the SWIG module welrobex_docfilters,
+// Stand-in for the native document-filter engine behind WELROBEX.DocumentFilters (the SWIG module welrobex_docfilters,
 // welrobex_docfiltersPINVOKE and IGRTime), which is outside code and not to be had here. Compiled
 // into WELROBEX.documentfilters.dll because the proxies call the internal PINVOKE class.
 // It is no document engine: it opens a file (or bytes, or an IGRStream) and gives plain text, UTF-8

@@ -1,4 +1,4 @@
-// Stand-in for the native SWIG module pcre_cpp (PCRECpp and pcre_cppPINVOKE) that 010's PCRECS
+// Stand-in for the native SWIG module pcre_cpp (PCRECpp and pcre_cppPINVOKE) that PCRECS
 // wraps: the members that PCRECS and pcre_cpp.cs call, over Debian's 16-bit PCRE library
 // (libpcre16.so.3, package libpcre16-3) through DllImport. Subjects are UTF-16 as .NET strings
 // are, so match offsets are string indices, also for non-ASCII text.

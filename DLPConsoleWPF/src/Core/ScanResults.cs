@@ -22,7 +22,7 @@ namespace DLPConsoleWPF.Core
     /// <summary>
     /// A scan run's results: each completed target's task database, brought by
     /// DLPScanner.DownloadDB into the scans folder as Scans\&lt;scan id&gt;\&lt;run time&gt;\&lt;target id&gt;.db,
-    /// and read in the schema the scanner's Storage writes (002 DB/DLPQueries: Stats holds each
+    /// and read in the schema the scanner's Storage writes (DLPScanner's DB/DLPQueries: Stats holds each
     /// pattern's hits in the files with at least 1, 2, 5, 10, 25, 50 or 99 hits; Secrets the matches).
     /// </summary>
     public static class ScanResults
