@@ -183,15 +183,15 @@ namespace MiteVex.GarlaTro.Messages
 		[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand,SerializationFormatter = true)]
 		protected AgentPolicy(SerializationInfo info, StreamingContext context): base(info, context)
 		{
-			this.policyId = (long)info.GetInt64("policyId");
+			this.policyId = info.GetInt64("policyId");
 			// Guid has no typed getter on SerializationInfo, so it is read with GetValue and then
 			// cast.
 			this.guid = (System.Guid)info.GetValue("guid", typeof(System.Guid));
 			this.name = (String)info.GetString("name");
-			this.enabled = (bool)info.GetBoolean("enabled");
+			this.enabled = info.GetBoolean("enabled");
 			this.templateCategory = (String)info.GetString("templateCategory");
-			this.builtIn = (bool)info.GetBoolean("builtIn");
-			this.revision = (int)info.GetInt32("revision");
+			this.builtIn = info.GetBoolean("builtIn");
+			this.revision = info.GetInt32("revision");
 			this.schedule = (PolicySchedule)info.GetValue("schedule", typeof(PolicySchedule));
 			// A policy serialized with a null list comes back with a null field. The property
 			// getter covers this, but direct field use does not.

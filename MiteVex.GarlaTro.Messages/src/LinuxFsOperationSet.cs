@@ -748,28 +748,28 @@ namespace MiteVex.GarlaTro.Messages {
       // Every key read here must be written by GetObjectData with the same name; a missing key
       // throws SerializationException.
       lfsOpSetId            = info.GetInt32("lfsOpSetId");
-      name                  = (string)info.GetString("name");
-      description           = (string)info.GetString("description");
-      createdBy             = (string)info.GetString("createdBy");
-      createdOn             = (DateTime)info.GetDateTime("createdOn");
-      modifiedBy            = (string)info.GetString("modifiedBy");
-      modifiedOn            = (DateTime)info.GetDateTime("modifiedOn");
+      name                  = info.GetString("name");
+      description           = info.GetString("description");
+      createdBy             = info.GetString("createdBy");
+      createdOn             = info.GetDateTime("createdOn");
+      modifiedBy            = info.GetString("modifiedBy");
+      modifiedOn            = info.GetDateTime("modifiedOn");
 
       // revision is not restored, so a deserialized object always has the default of 1.
-      allOperation          = (bool)info.GetBoolean("allOperation");
-      allAccessOperation    = (bool)info.GetBoolean("allAccessOperation");
-      openOperation         = (bool)info.GetBoolean("openOperation");
-      createOperation       = (bool)info.GetBoolean("createOperation");
-      readOperation         = (bool)info.GetBoolean("readOperation");
-      writeOperation        = (bool)info.GetBoolean("writeOperation");
-      closeOperation        = (bool)info.GetBoolean("closeOperation");
-      deleteOperation       = (bool)info.GetBoolean("deleteOperation");
-      renameOperation       = (bool)info.GetBoolean("renameOperation");
-      allPropertyOperation  = (bool)info.GetBoolean("allPropertyOperation");
-      allAttributeOperation = (bool)info.GetBoolean("allAttributeOperation");
-      allDaclOperation      = (bool)info.GetBoolean("allDaclOperation");
-      changeOwnerOperation  = (bool)info.GetBoolean("changeOwnerOperation");
-      allSaclOperation      = (bool)info.GetBoolean("allSaclOperation");
+      allOperation          = info.GetBoolean("allOperation");
+      allAccessOperation    = info.GetBoolean("allAccessOperation");
+      openOperation         = info.GetBoolean("openOperation");
+      createOperation       = info.GetBoolean("createOperation");
+      readOperation         = info.GetBoolean("readOperation");
+      writeOperation        = info.GetBoolean("writeOperation");
+      closeOperation        = info.GetBoolean("closeOperation");
+      deleteOperation       = info.GetBoolean("deleteOperation");
+      renameOperation       = info.GetBoolean("renameOperation");
+      allPropertyOperation  = info.GetBoolean("allPropertyOperation");
+      allAttributeOperation = info.GetBoolean("allAttributeOperation");
+      allDaclOperation      = info.GetBoolean("allDaclOperation");
+      changeOwnerOperation  = info.GetBoolean("changeOwnerOperation");
+      allSaclOperation      = info.GetBoolean("allSaclOperation");
     }
     #endregion Deserialization Constructor
 
@@ -784,27 +784,27 @@ namespace MiteVex.GarlaTro.Messages {
       // Base fields are written first; every key here must match a read in the deserialization
       // constructor.
       base.GetObjectData(info, context);
-      info.AddValue("lfsOpSetId",         (int)lfsOpSetId);
-      info.AddValue("name",               (string)name);
-      info.AddValue("description",        (string)description);
-      info.AddValue("createdBy",          (string)createdBy);
-      info.AddValue("createdOn",          (DateTime)createdOn);
-      info.AddValue("modifiedBy",         (string)modifiedBy);
-      info.AddValue("modifiedOn",         (DateTime)modifiedOn);
-      info.AddValue("allOperation",       (bool)allOperation);
-      info.AddValue("allAccessOperation", (bool)allAccessOperation);
-      info.AddValue("openOperation",      (bool)openOperation);
-      info.AddValue("createOperation",    (bool)createOperation);
-      info.AddValue("readOperation",      (bool)readOperation);
-      info.AddValue("writeOperation",     (bool)writeOperation);
-      info.AddValue("closeOperation",     (bool)closeOperation);
-      info.AddValue("deleteOperation",    (bool)deleteOperation);
-      info.AddValue("renameOperation",    (bool)renameOperation);
-      info.AddValue("allPropertyOperation", (bool)allPropertyOperation);
-      info.AddValue("allAttributeOperation",(bool)allAttributeOperation);
-      info.AddValue("allDaclOperation",   (bool)allDaclOperation);
-      info.AddValue("changeOwnerOperation",(bool)changeOwnerOperation);
-      info.AddValue("allSaclOperation",   (bool)allSaclOperation);
+      info.AddValue("lfsOpSetId",         lfsOpSetId);
+      info.AddValue("name",               name);
+      info.AddValue("description",        description);
+      info.AddValue("createdBy",          createdBy);
+      info.AddValue("createdOn",          createdOn);
+      info.AddValue("modifiedBy",         modifiedBy);
+      info.AddValue("modifiedOn",         modifiedOn);
+      info.AddValue("allOperation",       allOperation);
+      info.AddValue("allAccessOperation", allAccessOperation);
+      info.AddValue("openOperation",      openOperation);
+      info.AddValue("createOperation",    createOperation);
+      info.AddValue("readOperation",      readOperation);
+      info.AddValue("writeOperation",     writeOperation);
+      info.AddValue("closeOperation",     closeOperation);
+      info.AddValue("deleteOperation",    deleteOperation);
+      info.AddValue("renameOperation",    renameOperation);
+      info.AddValue("allPropertyOperation", allPropertyOperation);
+      info.AddValue("allAttributeOperation",allAttributeOperation);
+      info.AddValue("allDaclOperation",   allDaclOperation);
+      info.AddValue("changeOwnerOperation",changeOwnerOperation);
+      info.AddValue("allSaclOperation",   allSaclOperation);
     }
     #endregion ISerializable Implementation
     #endregion Serialization
