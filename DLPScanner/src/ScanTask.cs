@@ -987,9 +987,9 @@ namespace DLPScanner
                 // is reported as a logon failure.
                 switch (ex.ErrorCode)
                 {
-                    case 21: // ERROR_NOT_READY
-                    case 64: // ERROR_NETNAME_DELETED
-                    case 67: // ERROR_BAD_NET_NAME
+                    case (int)AccessCheck.Win32ErrorCode.ERROR_NOT_READY:
+                    case (int)AccessCheck.Win32ErrorCode.ERROR_NETNAME_DELETED:
+                    case (int)AccessCheck.Win32ErrorCode.ERROR_BAD_NET_NAME:
                         _currentProgress.Error = Errors.PathNotAccessible;
                         break;
                     default:

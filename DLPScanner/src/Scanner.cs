@@ -83,8 +83,8 @@ namespace DLPScanner
         storage.Init(dbFileName);
         var path = new System.Collections.Generic.List<string>();
         // A path list is separated by '*'; a string with no '*' becomes a single path.
-        var segaredpath = pathOrPathList.Split('*');
-        foreach (var s in segaredpath)
+        var separatedPaths = pathOrPathList.Split('*');
+        foreach (var s in separatedPaths)
         {
           path.Add(s);
         }

@@ -61,7 +61,7 @@ namespace DLPConsoleWPF.Screens
             // Let's fix all the goofy ; natural delimiters.
             string fixedExtensions = value.ToString().Replace(';', EXT_DELIMITER);
             // Now retrieve the individual items.
-            string[] split = fixedExtensions.ToString().Split(EXT_DELIMITER);
+            string[] split = fixedExtensions.Split(EXT_DELIMITER);
             for (int i = 0; i < split.Length; i++)
             {
                 // Entries are trimmed and lower-cased, and a bare ".txt" becomes "*.txt" so it
@@ -71,8 +71,7 @@ namespace DLPConsoleWPF.Screens
                 if (split[i].StartsWith("."))
                     split[i] = split[i].Insert(0, "*");
             }
-            var obspls = new ObservableCollection<String>(split);
-            return obspls;
+            return new ObservableCollection<String>(split);
         }
 
         #endregion
