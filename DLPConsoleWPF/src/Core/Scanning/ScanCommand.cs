@@ -147,9 +147,6 @@ public void Dispose()
                     Target.SetDeploymentStatus("Scan task wasn't started: " + resp.ErrorString);
                     Target.UpdateProgress(ScanStatus.StatusFailed);
                 }
-
-                _controller.Watcher.SetNotifyScannerDone(true);
-                notifyDoneDisabled = false;
             }
             catch (ScannerUploadException ex)
             {
