@@ -67,7 +67,7 @@ namespace DLP.Tests
         [InlineData("re2", 0)]
         public void KeywordsMatchWholeWordsIgnoringCase(string engine, int useRegex)
         {
-            var found = Found(Matcher(engine, useRegex, Def(Types.Keyword, "confidential, Grüße, Karte 4")), Text);
+            var found = Found(Matcher(engine, useRegex, Def(Types.Keyword, "confidential, Grüße, Karte 4, 4111.1111")), Text);
             Assert.Equal(new[] { "CONFIDENTIAL", "Grüße" }, found.OrderBy(s => s, StringComparer.Ordinal));
         }
 

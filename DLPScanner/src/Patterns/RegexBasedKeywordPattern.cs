@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using DLPCommon;
 
 namespace DLPScanner.Patterns
@@ -29,8 +30,7 @@ namespace DLPScanner.Patterns
         }
 
         /// <summary>
-        /// Keywords are joined unescaped, so regex metacharacters in a keyword keep their regex
-        /// meaning.
+        /// Keywords are escaped before they are joined, so each one matches as plain text.
         /// </summary>
         private static string GenerateKeywordRegex(List<string> keywords)
         {
@@ -40,7 +40,7 @@ namespace DLPScanner.Patterns
             keywords.RemoveAll((string k) => String.IsNullOrEmpty(k));
 
             sb.Append(@"\b(?:");
-            sb.Append(String.Join("|", keywords.ToArray()));
+            sb.Append(String.Join("|", keywords.ConvertAll(Regex.Escape).ToArray()));
             sb.Append(@")\b");
 
             return sb.ToString();
