@@ -86,6 +86,17 @@ namespace DLP.Tests
         }
 
         [Fact]
+        public void AgentInfoSentByRemotingKeepsItsRevisions()
+        {
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, new AgentInfo { PoliciesRevision = 4, CollectionsRevision = 7 });
+            stream.Position = 0;
+            var back = (AgentInfo)formatter.Deserialize(stream);
+            Assert.Equal(new long[] { 4, 7 }, new[] { back.PoliciesRevision, back.CollectionsRevision });
+        }
+
+        [Fact]
         public void PolicyScheduleComputesWeekOffsets()
         {
             var monday = new DateTime(2024, 1, 1, 10, 30, 15, DateTimeKind.Utc);

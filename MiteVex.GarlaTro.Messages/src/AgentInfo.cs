@@ -172,7 +172,8 @@ namespace MiteVex.GarlaTro.Messages
 			try
 			{
 				// Data without the extra members is treated as older. The "_csv" value gates the
-				// two tables, and only version 2 or later carries them.
+				// two tables and the two revisions, and only version 2 or later carries them; data
+				// written without the revisions leaves them at -1.
 				if ( info.MemberCount > 6 ) // Some versions of AgentInfo pre-serialization didn't have _csv
 				{
 					int csv		= info.GetInt32 			(	RegistrationFilterTags.kCsv		);
@@ -181,6 +182,8 @@ namespace MiteVex.GarlaTro.Messages
 					{
 						this.moduleStatus		= (Hashtable)info.GetValue("moduleStatus", typeof(Hashtable));
 						this.agentFeatures		= (Hashtable)info.GetValue("agentFeatures", typeof(Hashtable));
+						this.policiesRevision		= info.GetInt64("policiesRevision");
+						this.collectionsRevision	= info.GetInt64("collectionsRevision");
 					}
 				}
 			}
@@ -205,6 +208,8 @@ namespace MiteVex.GarlaTro.Messages
 			// class, since it is not added here.
 			info.AddValue("moduleStatus", this.moduleStatus);
 			info.AddValue("agentFeatures", this.agentFeatures);
+			info.AddValue("policiesRevision", this.policiesRevision);
+			info.AddValue("collectionsRevision", this.collectionsRevision);
 		}
 
 				#endregion ISerializable Members
