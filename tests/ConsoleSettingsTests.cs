@@ -35,7 +35,7 @@ namespace DLP.Tests
             {
                 list("Categories").Clear();
                 list("Categories").Add("07:1:Docs,*.doc,*.pdf,");
-                list("Categories").Add("03:0:Mail,*.eml,");
+                list("Categories").Add("03:0:Bürobriefe,*.eml,");
                 list("ExcludeExtensions").Clear();
                 list("ExcludeExtensions").Add("*.tmp");
                 type.GetMethod("Save").Invoke(config, null);
@@ -44,7 +44,7 @@ namespace DLP.Tests
                 list("Categories").Add("05:0:Lost,*.x,");
                 type.GetMethod("CancelChanges").Invoke(config, null);
                 Assert.False((bool)type.GetProperty("IsChanged").GetValue(config));
-                Assert.Equal(new[] { "07:1:Docs,*.doc,*.pdf,", "03:0:Mail,*.eml," }, list("Categories"));
+                Assert.Equal(new[] { "07:1:Docs,*.doc,*.pdf,", "03:0:Bürobriefe,*.eml," }, list("Categories"));
                 Assert.Equal(new[] { "*.tmp" }, list("ExcludeExtensions"));
                 Assert.StartsWith("@", File.ReadAllLines(files[0])[0]);
 

@@ -303,8 +303,9 @@ namespace DLPConsoleWPF.Common
             try
             {
                 // A missing or unreadable file yields an empty list. Lines whose trimmed text
-                // starts with '@' are dropped. Files are read in the system ANSI code page.
-                l = File.ReadAllLines(String.Format(@"{0}\{1}", GetSelfPath(), fileName), Encoding.Default).Where(x => !x.Trim().StartsWith(COMMENT_LABEL)).ToList();
+                // starts with '@' are dropped. Files are read as UTF-8, which File.WriteAllLines
+                // writes.
+                l = File.ReadAllLines(String.Format(@"{0}\{1}", GetSelfPath(), fileName), Encoding.UTF8).Where(x => !x.Trim().StartsWith(COMMENT_LABEL)).ToList();
             }
             catch { }
 
