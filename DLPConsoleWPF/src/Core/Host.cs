@@ -394,6 +394,7 @@ namespace DLPConsoleWPF.Core
             {
                 _scanner.OnServerFound = null;
                 _scanner.OnShareFound = null;
+                _scanner.OnServerFinished = null;
                 _scanner = null;
             }
         }

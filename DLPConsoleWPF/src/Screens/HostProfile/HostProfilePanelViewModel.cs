@@ -299,10 +299,11 @@ namespace DLPConsoleWPF.Screens.HostProfile
 
         void CancelRefresh()
         {
-            // Clearing the found callbacks stops further shares from being added to the pending
-            // list.
+            // Clearing the callbacks stops further shares from being added to the pending list,
+            // and the partial list from reaching the host.
             _scanner.OnServerFound = null;
             _scanner.OnShareFound = null;
+            _scanner.OnServerFinished = null;
         }
 
 		#region INotifyPropertyChanged Members
