@@ -47,10 +47,10 @@ namespace DLPConsoleWPF.Core.Scanning
 
 		static DLPScanner()
 		{
-			// Both modes use the same port, so Rpc cannot tell them apart by port and tries IPC
-			// for either.
-			ScannerPortInNetworkMode = 3333;
-			ScannerPortInAppletMode = 3333;
+			// The settings' defaults. The modes must use different ports: Rpc tries IPC for the
+			// network-mode port and TCP for any other.
+			ScannerPortInNetworkMode = 3334;
+			ScannerPortInAppletMode = 3335;
 		}
 
 		public static string Location
