@@ -117,7 +117,9 @@ namespace DLPConsoleWPF.Core
         /// <summary>
         /// Each Notify method runs its handlers directly on the dispatcher thread and otherwise
         /// blocks in Dispatcher.Invoke until they finish there. A caller on another thread that
-        /// holds DbLock keeps holding it while the UI handlers run.
+        /// holds DbLock keeps holding it while the UI handlers run; host added and host updated,
+        /// which a host added under DbLock raises, are queued with BeginInvoke instead, so that
+        /// caller does not wait for a UI thread that may be waiting for DbLock.
         /// </summary>
         public void NotifyHostUpdated(Host host)
         {
@@ -126,7 +128,7 @@ namespace DLPConsoleWPF.Core
                 if (Dispatcher.CheckAccess())
                     OnHostUpdated(host);
                 else
-                    Dispatcher.Invoke(OnHostUpdated, host);
+                    Dispatcher.BeginInvoke(OnHostUpdated, host);
             }
         }
 
@@ -170,7 +172,7 @@ namespace DLPConsoleWPF.Core
                 if (Dispatcher.CheckAccess())
                     OnHostAddedToGroup(group, host);
                 else
-                    Dispatcher.Invoke(OnHostAddedToGroup, group, host);
+                    Dispatcher.BeginInvoke(OnHostAddedToGroup, group, host);
             }            
         }
 
