@@ -1078,7 +1078,7 @@ namespace DLPScanner
                     _selfDestroyTimer.Change(_selfDestroyAfter, _selfDestroyAfter);
             };
 
-            RemotingConfiguration.CustomErrorsMode = CustomErrorsModes.Off;
+            RemotingConfiguration.CustomErrorsMode = CustomErrorsModes.RemoteOnly;
             RemotingServices.Marshal(_scannerRpc, "ScannerRpc");
 
             if (UseSelfDestroyTimer)
